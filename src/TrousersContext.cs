@@ -1,0 +1,58 @@
+public class TrousersContext{
+	
+	private static TrousersContext instance;
+	private TrousersStrategy trouser;
+	
+	private TrousersContext(){
+	}
+	
+	/// <summary>
+	/// Built on first access; every later caller gets this same instance.
+	/// </summary>
+	public static TrousersContext Instance{
+		get{
+			if(instance == null){
+				instance = new TrousersContext();
+			}
+			return instance;
+		}
+	}
+	
+	/// <summary>
+	/// When bol is false, the trousers reset whatever the angles.
+	/// </summary>
+	public void TrousesChange(bool bol, float leftAngle, float rightAngle){
+		if (bol == true)
+		{
+			// An angle of exactly 25 matches no branch, so nothing is called.
+			if (leftAngle > 25f)
+			{
+				this.trouser.LeftAngleGreater25(leftAngle);
+			}
+			else if (leftAngle < 25f && leftAngle > 0f)
+			{
+				this.trouser.LeftAngleBetween0To25(leftAngle);
+			}
+			else if (leftAngle <= 0f)
+			{
+				this.trouser.LeftAngleLess0(leftAngle);
+			}
+			if (leftAngle > 25f)
+			{
+				this.trouser.LeftAngleGreater25(leftAngle);
+			}
+			else if (leftAngle < 25f && leftAngle > 0f)
+			{
+				this.trouser.LeftAngleBetween0To25(leftAngle);
+			}
+			else if (leftAngle <= 0f)
+			{
+				this.trouser.LeftAngleLess0(leftAngle);
+			}
+		}
+		else 
+		{
+			this.trouser.ResetTrousers();
+		}
+	}
+}
