@@ -796,7 +796,7 @@ public class AssetBundleController : MonoBehaviour
 
     public IEnumerator DeserializeServerVersion(SerializerUtil su)
     {
-        string url = "http://www.clothmodels.example/u3d/colthmodel/version.bin";
+        string url = String.Format(SERVER_PATH_ANDROID, "version.bin");
         WWW www = new WWW(url);
         yield return www;
         if (www.isDone && string.IsNullOrEmpty(www.error))
@@ -865,7 +865,7 @@ public class AssetBundleController : MonoBehaviour
     //android
     private async Task LoadAssetByServerAsync(string assetName)
     {
-        string url = SERVER_PATH_ANDROID + assetName + ".assetbundle";
+        string url = String.Format(SERVER_PATH_ANDROID, assetName + ".assetbundle");
         try
         {
             var data = await DownloadRawDataAsync(url);
@@ -1380,7 +1380,7 @@ public class AssetBundleController : MonoBehaviour
 
     private async Task LoadBundleTextureByServerForAndroidAsync(string textureName)
     {
-        string textureUrl = SERVER_PATH_ANDROID + textureName + ".assetbundle";
+        string textureUrl = String.Format(SERVER_PATH_ANDROID, textureName + ".assetbundle");
         try
         {
             var data = await DownloadRawDataAsync(textureUrl);

@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using spacepuppy;
 using System.Text;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 
 /// <summary>
@@ -168,6 +166,7 @@ private int pointIndex =0;
 
     void AvatarManager () {
         InstantiateAvatar ();
+        points = targetobj.transform.Find ("H").GetComponent<SkinnedMeshRenderer> ().sharedMesh.vertices;
         // Seeds the bone lookup with the whole body hierarchy before any garment is attached.
         this.hips.AddRange (target.GetComponentsInChildren<Transform> ());
         ScalingOfModel.DoSomething();

@@ -37,6 +37,7 @@ public class CameraAnim : MonoBehaviour {
 		foreach(var item in patchs){
 			vectors.Add(item.position);
 		}
+		StartCoroutine(InitPath());
 
 	}
 

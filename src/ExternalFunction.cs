@@ -6,7 +6,6 @@ using System.Text;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Rendering;
 
 public class ExternalFunction : MonoBehaviour
 {
@@ -43,7 +42,11 @@ public class ExternalFunction : MonoBehaviour
 				// Dequeue happens before processing, so a command that throws is dropped rather
 				// than retried on the next frame.
 				CommandModel model = AllNeedLoadModelQueue.Dequeue ();
-				ProcessModelCommand (model); 
+				if (model.method == "ShowDouble") {
+					ShowDouble1 (model.command);
+				} else {
+					ProcessModelCommand (model); 
+				}
 			} else if (AllNeedLoadTexQueue.Count > 0) {
 				CommandTex texModel = AllNeedLoadTexQueue.Dequeue ();
 				ProcessTexCommand (texModel); 

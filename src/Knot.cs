@@ -79,7 +79,7 @@ public class Knot : MonoBehaviour
 		List<Transform> ts = new List<Transform>();
 		for (int i = 0; i < mesh.bones.Length; i++)
 		{
-			for (int j = 0; j < AvatarSys.instance.hips.Length; j++)
+			for (int j = 0; j < AvatarSys.instance.hips.Count; j++)
 			{
 				if (AvatarSys.instance.hips[j].name == mesh.bones[i].name)
 				{

@@ -230,6 +230,7 @@ public class Move5 : MonoBehaviour
     private float time;
     private float timer;
     private int state;
+    private bool isModel;
     private EventType _eventType;
 
     /// <summary>
@@ -243,6 +244,7 @@ public class Move5 : MonoBehaviour
     /// <param name="time">移动到终点的时间</param>
     /// <param name="mode">移动模式( 0：直接改变、1：渐变同时移动旋转缩放、2：隔次渐变移动与旋转缩放)</param>
     public void TransformFunc(int type, float moveX, float moveY, float fieldView, float rotationAngle, float time = 0.5f, int mode = 0){
+        isModel = type != 0;
         if (type == 0) {
             CameraTransform(moveX, moveY, fieldView, rotationAngle, time, mode);
         }
@@ -263,9 +265,9 @@ public class Move5 : MonoBehaviour
             // 0.1 at height 2.41 gives 0.43 units.
             float dX = moveX * Screen.width / Screen.width * movePos * assept;
             float dY = moveY * Screen.height / Screen.height * movePos;
-            transform.Translate(-dX, -dY, 0, Space.Self);
+            (isModel ? target : transform).position -= transform.right * dX + transform.up * dY;
             mainCamera.fieldOfView = this.fieldView = Mathf.Clamp(mainCamera.fieldOfView + fieldView, 1, 100);
-            transform.RotateAround(vec, Vector3.up, rotationAngle);
+            if (isModel) target.Rotate(0, rotationAngle, 0); else transform.RotateAround(vec, Vector3.up, rotationAngle);
         }
         else {
             this.mode = mode;
@@ -312,10 +314,10 @@ public class Move5 : MonoBehaviour
             timer += Time.deltaTime;
             float dX = moveX * (Time.deltaTime / time);
             float dY = moveY * (Time.deltaTime / time);
-            transform.Translate(-dX, -dY, 0, Space.Self);
+            (isModel ? target : transform).position -= transform.right * dX + transform.up * dY;
             mainCamera.fieldOfView += Time.deltaTime / time * tmpFieldView;
             fieldView = mainCamera.fieldOfView;
-            transform.RotateAround(vec, Vector3.up, Time.deltaTime * angle / time);
+            if (isModel) target.Rotate(0, Time.deltaTime * angle / time, 0); else transform.RotateAround(vec, Vector3.up, Time.deltaTime * angle / time);
         }
         else {
             isRotation = false;
@@ -336,12 +338,12 @@ public class Move5 : MonoBehaviour
             if (state == 2) {
                 float dX = moveX * (Time.deltaTime / time);
                 float dY = moveY * (Time.deltaTime / time);
-                transform.Translate(-dX, -dY, 0, Space.Self);
+                (isModel ? target : transform).position -= transform.right * dX + transform.up * dY;
             }
             if(state == 1) {
                 mainCamera.fieldOfView += Time.deltaTime / time * tmpFieldView;
                 fieldView = mainCamera.fieldOfView;
-                transform.RotateAround(vec, Vector3.up, Time.deltaTime * angle / time);
+                if (isModel) target.Rotate(0, Time.deltaTime * angle / time, 0); else transform.RotateAround(vec, Vector3.up, Time.deltaTime * angle / time);
             }
         }
         else {
@@ -366,7 +368,8 @@ public class Move5 : MonoBehaviour
     }
 
     void ModelTransform(float moveX, float moveY, float fieldView, float rotationAngle, float time = 0.5f, int mode = 0){
-
+        // Negated so the model's pan and turn (about its own up axis) look like the camera move.
+        CameraTransform(-moveX, -moveY, fieldView, -rotationAngle, time, mode);
     }
 #endregion
 

@@ -4,6 +4,7 @@ public class TrousersContext{
 	private TrousersStrategy trouser;
 	
 	private TrousersContext(){
+		trouser = new DefaultTrousers();
 	}
 	
 	/// <summary>
@@ -37,17 +38,17 @@ public class TrousersContext{
 			{
 				this.trouser.LeftAngleLess0(leftAngle);
 			}
-			if (leftAngle > 25f)
+			if (rightAngle > 25f)
 			{
-				this.trouser.LeftAngleGreater25(leftAngle);
+				this.trouser.RightAngleGreater25(rightAngle);
 			}
-			else if (leftAngle < 25f && leftAngle > 0f)
+			else if (rightAngle < 25f && rightAngle > 0f)
 			{
-				this.trouser.LeftAngleBetween0To25(leftAngle);
+				this.trouser.RightAngleBetween0To25(rightAngle);
 			}
-			else if (leftAngle <= 0f)
+			else if (rightAngle <= 0f)
 			{
-				this.trouser.LeftAngleLess0(leftAngle);
+				this.trouser.RightAngleLess0(rightAngle);
 			}
 		}
 		else 
