@@ -35,7 +35,9 @@ public static class FittingRoomScene
 		backdrop.AddComponent<SenceTextureManager>();
 
 		GameObject main = new GameObject(MainObject);
-		main.AddComponent<ExternalFunction>();
+		ExternalFunction external = main.AddComponent<ExternalFunction>();
+		external.skyMat = new Material(Shader.Find("Skybox/Procedural")) { name = "Sky" };
+		external.snowMat = new Material(Shader.Find("Skybox/Cubemap")) { name = "Snow" };
 		main.AddComponent<ObjectPool>();
 		main.AddComponent<AvatarSys>();
 		main.AddComponent<AnimationController>();

@@ -43,6 +43,14 @@ public static class TestScene
 		FittingRoomScene.RunUntilIdle();
 	}
 
+	public static void Frames(int count, float deltaTime = FittingRoomScene.FrameTime)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			UnityPlayer.RunFrame(deltaTime);
+		}
+	}
+
 	public static Transform Human { get { return GameObject.Find("ContainerAll/human/humanObject").transform; } }
 
 	public static string MainTexture(string part)

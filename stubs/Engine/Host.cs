@@ -32,6 +32,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.DeleteAll();
             Scene.assetCache.Clear();
+            RenderSettings.skybox = null;
         }
 
         public static void SetPersistentDataPath(string path)
