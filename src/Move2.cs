@@ -43,6 +43,7 @@ public class Move2 : MonoBehaviour
         VX = VX0;
         VY = VY0;
         VD = VD0;
+        R = R0;
     }
     // Update is called once per frame
     void Update()

@@ -51,7 +51,8 @@ public class ScalingOfModel : MonoBehaviour {
             Debug.LogError ("humanObject dont contain part:" + part);
             return;
         } else {
-            child.GetComponent<Renderer> ().material.SetTexture ("_MainTex", tex);
+            // The shared material is the garment template's, so a garment worn again keeps it.
+            child.GetComponent<Renderer> ().sharedMaterial.SetTexture ("_MainTex", tex);
         }
         if (callback != null) {
             callback (child.gameObject);

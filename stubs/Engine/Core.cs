@@ -63,7 +63,8 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { Scene.DestroyNow(obj); }
 
-        // A copied ScriptableObject gets collections of its own, as a serialized copy would.
+        // A copied ScriptableObject gets collections of its own, as a serialized copy would; a
+        // dictionary is not serialized, so the copy's starts empty.
         static void CopyCollections(object clone)
         {
             for (Type t = clone.GetType(); t != null && t != typeof(Object); t = t.BaseType)
@@ -71,6 +72,7 @@ namespace UnityEngine
                 {
                     object v = f.GetValue(clone);
                     if (v is Array a) f.SetValue(clone, a.Clone());
+                    else if (v is IDictionary) f.SetValue(clone, Activator.CreateInstance(v.GetType()));
                     else if (v is IEnumerable && v.GetType().IsGenericType && !(v is string))
                         f.SetValue(clone, Activator.CreateInstance(v.GetType(), v));
                 }

@@ -46,7 +46,7 @@ public class iTween : MonoBehaviour
         Add(target, Kind.Rotate, args).to = (Vector3)args["rotation"];
     }
 
-    // Calls "onupdate" on the target with each value.
+    // Calls "onupdate" on the target with each value (callbacks need no receiver there).
     public static void ValueTo(GameObject target, Hashtable args)
     {
         iTween tween = Add(target, Kind.Value, args);
@@ -95,8 +95,8 @@ public class iTween : MonoBehaviour
         finished = true;
         if (kind == Kind.Move) SetVector(to);
         if (kind == Kind.Rotate) SetVector(to);
-        if (kind == Kind.Value && onUpdate != null) gameObject.SendMessage(onUpdate, toValue);
-        if (onComplete != null) gameObject.SendMessage(onComplete);
+        if (kind == Kind.Value && onUpdate != null) gameObject.SendMessage(onUpdate, toValue, SendMessageOptions.DontRequireReceiver);
+        if (onComplete != null) gameObject.SendMessage(onComplete, null, SendMessageOptions.DontRequireReceiver);
         Destroy(this);
     }
 
@@ -108,7 +108,7 @@ public class iTween : MonoBehaviour
             SetVector(new Vector3(from.x + DeltaAngle(from.x, to.x) * k, from.y + DeltaAngle(from.y, to.y) * k,
                 from.z + DeltaAngle(from.z, to.z) * k));
         }
-        if (kind == Kind.Value && onUpdate != null) gameObject.SendMessage(onUpdate, fromValue + (toValue - fromValue) * k);
+        if (kind == Kind.Value && onUpdate != null) gameObject.SendMessage(onUpdate, fromValue + (toValue - fromValue) * k, SendMessageOptions.DontRequireReceiver);
     }
 
     void SetVector(Vector3 v)
