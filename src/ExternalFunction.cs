@@ -849,9 +849,9 @@ public class ExternalFunction : MonoBehaviour
 
 		public void ClearMatch(string str)
 		{
+			 SpecialClothManager.instance.RemoveAll();
 			TryOnManager.instance.RemoveAll ();
 			 DecorationsManager.instance.RemoveAll();
-			 SpecialClothManager.instance.RemoveAll();
 		}
 
 		public void ClearFace(string str)

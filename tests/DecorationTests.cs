@@ -44,6 +44,16 @@ public class DecorationTests
 	}
 
 	[Fact]
+	public void BraceletAndWatchGoOnTheirWristBones()
+	{
+		TestScene.Start();
+		TestScene.Send("ShowDouble", "e_sz_01_1");
+		TestScene.Send("ShowDouble", "e_sb_01_1");
+		Assert.Equal(new[] { "H11111111111/e_sz_01", "H11111111211/e_sb_01" }, WornOn());
+		Assert.Empty(TestScene.Errors());
+	}
+
+	[Fact]
 	public void BagsFillTheSlotsInOrderMoveBetweenThemPoseAndClear()
 	{
 		TestScene.Start();

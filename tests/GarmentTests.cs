@@ -97,6 +97,10 @@ public class GarmentTests
 		Assert.Equal("c1_a_3-0", TestScene.MainTexture("c1_a"));
 		Assert.Equal("b1_aa_1-1", TestScene.MainTexture("b1_aa"));
 		Assert.Equal(0f, TestScene.Human.localPosition.y);
+
+		// Each taken-off piece went back to the pool once, so new garments get objects of their own.
+		TestScene.Send("S_Model", "b2_us_1-1,d5_01_30_5_1");
+		Assert.True(TestScene.Worn("b2_us") && TestScene.Worn("d5_01_30_5"));
 	}
 
 	[Fact]
