@@ -1,47 +1,14 @@
 using UnityEngine;
-using UnityEngine.UI;
-using Newtonsoft.Json;
 
 /// <summary>
-/// 手镯装饰品
+/// 手镯装饰品: a ring's behaviour with its own resource.
 /// </summary>
-public class ShouZhuo : DecorationsBase
+public class ShouZhuo : JieZhi
 {
     public ShouZhuo(Transform loadParent) : base(loadParent) { }
-    public ShouZhuo() : base() { }
 
-    /// <summary>
-    /// This resource name is the only thing that sets this decoration apart from other
-    /// DecorationsBase types.
-    /// </summary>
     public override void InitData()
     {
         resourceName = "sz";
-    }
-
-    /// <summary>
-    /// Positioning, single load and multiple load all come down to the same pose call, and texName
-    /// is not used.
-    /// </summary>
-    protected override void PositionModelService(string texName, int index)
-    {
-        PlayPose(index);
-    }
-
-    protected override void LoadSingleService(string texName, int index)
-    {
-        PlayPose(index);
-    }
-
-    protected override void LoadMultipleService(string texName, int index)
-    {
-        PlayPose(index);
-    }
-
-    /// <summary>
-    /// 播放动作。
-    /// </summary>
-    void PlayPose(int index)
-    {
     }
 }
