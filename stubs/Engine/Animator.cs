@@ -40,11 +40,6 @@ namespace UnityEngine
         public void ResetTrigger(string name) { bools[name] = false; }
 
         public void SetLayerWeight(int layerIndex, float weight) { layerWeights[layerIndex] = weight; }
-        public float GetLayerWeight(int layerIndex)
-        {
-            float w;
-            return layerWeights.TryGetValue(layerIndex, out w) ? w : (layerIndex == 0 ? 1f : 0f);
-        }
 
         // Without a normalizedTime the current state keeps its time and another state starts at 0.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

@@ -116,8 +116,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
-
         // Per-frame engine work of a built-in component, run after Update and before LateUpdate.
         internal virtual void EngineTick(float deltaTime) { }
     }

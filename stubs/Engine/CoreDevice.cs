@@ -106,9 +106,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return s_Buttons.Contains(button) && !s_PrevButtons.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return !s_Buttons.Contains(button) && s_PrevButtons.Contains(button); }
         public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
-        public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key) && !s_PrevKeys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !s_Keys.Contains(key) && s_PrevKeys.Contains(key); }
         public static string inputString { get { return s_String; } }
     }
 
@@ -130,33 +128,17 @@ namespace UnityEngine
         {
             return s_Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         }
-        public static void SetInt(string key, int value) { s_Values[key] = value; }
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return s_Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        }
-        public static void SetString(string key, string value) { s_Values[key] = value; }
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return s_Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        }
         public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
         public static void DeleteKey(string key) { s_Values.Remove(key); }
         public static void DeleteAll() { s_Values.Clear(); }
-        public static void Save() { }
     }
 
     public static class Debug
     {
         public static void Log(object message) { Write("Log", message); }
-        public static void Log(object message, Object context) { Write("Log", message); }
-        public static void LogWarning(object message) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
-        public static void LogError(object message, Object context) { Write("Error", message); }
         public static void LogException(Exception exception) { Write("Exception", exception.GetType().Name + ": " + exception.Message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 
         static void Write(string kind, object message)
         {

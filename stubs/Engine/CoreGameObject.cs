@@ -117,10 +117,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return Scene.AllObjects().FirstOrDefault(go => go.m_Tag == tag && go.activeInHierarchy);
-        }
     }
 }

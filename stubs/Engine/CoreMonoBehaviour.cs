@@ -131,12 +131,5 @@ namespace UnityEngine
         {
             foreach (Coroutine c in Scene.coroutines) if (c.owner == this && c.stack.Contains(routine)) c.done = true;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Scene.coroutines) if (c.owner == this) c.done = true;
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

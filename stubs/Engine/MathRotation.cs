@@ -200,18 +200,6 @@ namespace UnityEngine
             };
         }
 
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 t = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                    for (int c = 0; c < 4; c++)
-                        t[r, c] = this[c, r];
-                return t;
-            }
-        }
-
         // Gauss-Jordan elimination in double; a singular matrix gives the zero matrix.
         public Matrix4x4 inverse
         {
@@ -244,16 +232,6 @@ namespace UnityEngine
                         inv[r, c] = (float)a[r, c + 4];
                 return inv;
             }
-        }
-
-        // Full transform with the divide by w.
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return new Vector3(
-                (m00 * p.x + m01 * p.y + m02 * p.z + m03) / w,
-                (m10 * p.x + m11 * p.y + m12 * p.z + m13) / w,
-                (m20 * p.x + m21 * p.y + m22 * p.z + m23) / w);
         }
 
         // Affine transform (rotation, scale and translation; no projection).

@@ -27,7 +27,6 @@ namespace UnityEngine
         }
         public BoneWeight[] boneWeights { get { return Copy(m_BoneWeights); } set { m_BoneWeights = Copy(value); } }
         public Matrix4x4[] bindposes { get { return Copy(m_Bindposes); } set { m_Bindposes = Copy(value); } }
-        public int vertexCount { get { return m_Vertices.Length; } }
         public Bounds bounds { get; set; }
 
         public void SetVertices(List<Vector3> inVertices) { m_Vertices = inVertices.ToArray(); }

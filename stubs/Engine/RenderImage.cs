@@ -29,19 +29,6 @@ namespace UnityEngine
 
         public TextureFormat format { get; private set; }
 
-        // Coordinates outside the texture repeat it, as the default wrap mode does.
-        public Color GetPixel(int x, int y)
-        {
-            return m_Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            m_Pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)] = Stored(color);
-        }
-
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-
         public void SetPixels(Color[] colors)
         {
             for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Stored(colors[i]);
@@ -87,7 +74,6 @@ namespace UnityEngine
 
         Color Stored(Color c) { return format == TextureFormat.RGB24 ? new Color(c.r, c.g, c.b, 1f) : c; }
 
-        static int Wrap(int v, int size) { return ((v % size) + size) % size; }
     }
 
     public class Sprite : Object
