@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's small value types: Color, Rect, Ray and BoneWeight.
+// Stand-in for the Unity engine's small value types: Color, Rect, Ray, BoneWeight and Bounds.
 namespace UnityEngine
 {
     public struct Color
