@@ -137,12 +137,16 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) mb.Activate();
         }
 
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+
+        // Message lookups are cached per type, since Update and the like are looked up every frame.
         internal static MethodInfo FindMethod(Type type, string name, int argCount)
         {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            if (methods.TryGetValue((type, name, argCount), out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name && m.GetParameters().Length == argCount) return m;
-            return null;
+                    if (m.Name == name && m.GetParameters().Length == argCount) { found = m; break; }
+            return methods[(type, name, argCount)] = found;
         }
 
         // SendMessage: calls the method on every MonoBehaviour of the object that has it. The host's
