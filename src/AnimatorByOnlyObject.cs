@@ -33,10 +33,11 @@ public class AnimatorByOnlyObject : MonoBehaviour{
 
 	/// <summary>
 	/// Resets the camera to its starting Z and places the model at the entry point for the current
-	/// _startTowards side; called again on every toggle, so _curRation keeps accumulating by plus
+	/// _startTowards side; called again on every toggle, so _curRation starts again from 180 plus
 	/// or minus 90.
 	/// </summary>
 	void AnimInfoInit(){
+		_curRation = 180f;
 		_cameraZ = _startCameraZ;
 		Debug.Log (_cameraZ);
 		_mainCamera.transform.localPosition = new Vector3 (0,1.2f,_cameraZ);

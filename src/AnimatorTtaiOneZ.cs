@@ -30,8 +30,7 @@ public class AnimatorTtaiOneZ : MonoBehaviour
             Transform shoeName = this.transform.Find("Shoe").transform;
             string n = shoeName.GetComponent<SkinnedMeshRenderer>().material.name;
             angle = float.Parse(n.Split('_')[2].ToString());
-            // Mathf.Sin takes radians, so the parsed angle is used as radians here.
-            float a = Mathf.Sin(angle);
+            float a = Mathf.Sin(angle * Mathf.Deg2Rad);
             float i = a * 10 + float.Parse(n.Split('_')[3].ToString().Replace("(Instance)", string.Empty).Trim());
             // The height is converted from the parsed units at 0.01, e.g. i = 5 lifts the model
             // 0.05.

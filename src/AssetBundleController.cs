@@ -1356,7 +1356,7 @@ public class AssetBundleController : MonoBehaviour
     //android other texture
     public IEnumerator LoadOtherTextureByServerForAndroid(string textureName, Material mat, Action<string, Material, Texture2D> callBack)
     {
-        string textureUrl = "http://www.clothmodels.example/u3d/colthmodel/" + textureName + ".assetbundle";
+        string textureUrl = String.Format(SERVER_PATH_ANDROID, textureName + ".assetbundle");
         WWW bundle = new WWW(textureUrl);
         yield return bundle;
         if (string.IsNullOrEmpty(bundle.error) && bundle.bytes.Length > 0)

@@ -40,7 +40,7 @@ public class Move : MonoBehaviour
             target = GameObject.Find("humanObject").transform;
 
         moveX = moveX0;
-        moveY = -moveY0;
+        moveY = moveY0 = -moveY0;
         distance = startDis;
     }
     // Update is called once per frame

@@ -55,14 +55,14 @@ public class Move1 : MonoBehaviour
                     // -2.5. It never gets closer than -0.5.
                     VD = VD0 * (1 - (tempY0 - Y0) / Screen.height);
                     VD = VD > -0.5f ? -0.5f : VD;
-                    transform.position = new Vector3(VX, -VY, VD);
+                    transform.position = new Vector3(VX, VY, VD);
                 }
                 else
                 {
                     // Pan scales with distance divided by VD2, so the pan speed matches at -3.2.
                     VX = (X0 - tempX0) / Screen.width * (VD / VD2) + VX0;
                     VY = (Y0 - tempY0) / Screen.width * (VD / VD2) + VY0;
-                    transform.position = new Vector3(VX, -VY, VD);
+                    transform.position = new Vector3(VX, VY, VD);
                 }
             }
         }

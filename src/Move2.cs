@@ -105,7 +105,6 @@ public class Move2 : MonoBehaviour
         }
         if (Input.touchCount > 0 && (Input.GetTouch(0).phase == TouchPhase.Ended || (Input.touchCount > 1 && Input.GetTouch(1).phase == TouchPhase.Ended)))
         {
-            VD0 = VD;
             VX0 = VX;
             VY0 = VY;
             // R0 is saved so that the next pinch multiplies from the current zoom.

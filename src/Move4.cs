@@ -114,7 +114,7 @@ public class Move4 : MonoBehaviour {
                     VX = VX0;
                     VY = VY0;
                     VD = VD0;
-                    this.gameObject.GetComponent<Camera>().fieldOfView = 30;
+                    this.gameObject.GetComponent<Camera>().fieldOfView = fieldView = 30;
                 }
                 else if (Y0 > Screen.height * 0.9f && X0 > Screen.width * 0.87f){
                     ExternalFunction.ExternalCall("cvsfullscreen");

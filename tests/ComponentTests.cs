@@ -98,18 +98,26 @@ public class ComponentTests
 		anim.Play("walk1");
 		Frames(10);
 		Near(new Vector3(0, 1.2f, 4.5f - 10 * 0.1122f), cam.localPosition);
-		anim.Play("ration90", 0, 1.5f);
-		Frames(1);
-		Assert.Equal(180, model.transform.localEulerAngles.y, 2);
-		Assert.True(InState(anim, "Base Layer.walk1"));
-		Near(new Vector3(0, 1.2f, 4.5f - 11 * 0.1122f), cam.localPosition);
 
+		// a toggle before any turn: the other side's turn still ends at 180
 		UnityPlayer.Click(new Vector2(100, 40));
 		Frames(1);
 		Near(new Vector3(-2.7f, 0, 6.5f), model.transform.localPosition);
 		Assert.Equal(90, model.transform.localEulerAngles.y, 2);
 		Assert.True(anim.GetBool("Towards"));
 		Near(new Vector3(0, 1.2f, 4.5f), cam.localPosition);
+		anim.Play("mration90", 0, 1.5f);
+		Frames(1);
+		Assert.Equal(180, model.transform.localEulerAngles.y, 2);
+
+		UnityPlayer.Click(new Vector2(100, 40));
+		Frames(1);
+		Assert.Equal(270, model.transform.localEulerAngles.y, 2);
+		anim.Play("ration90", 0, 1.5f);
+		Frames(1);
+		Assert.Equal(180, model.transform.localEulerAngles.y, 2);
+		Assert.True(InState(anim, "Base Layer.walk1"));
+		Near(new Vector3(0, 1.2f, 4.5f - 0.1122f), cam.localPosition);
 	}
 
 	[Fact]
@@ -121,8 +129,8 @@ public class ComponentTests
 		Make("model/Shoe").AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "d5_01_30_5" };
 		model.AddComponent<AnimatorTtaiOneZ>();
 		Frames(1);
-		// the angle 30 is taken as radians: (sin(30) * 10 + 5) * 0.01
-		Near(new Vector3(-2.7f, -0.0488f, 0), model.transform.localPosition, 1e-4f);
+		// (sin(30°) * 10 + 5) * 0.01
+		Near(new Vector3(-2.7f, 0.1f, 0), model.transform.localPosition, 1e-4f);
 		Assert.Equal(90, model.transform.localEulerAngles.y, 2);
 		Assert.Equal(30, anim.GetInteger("shoeAngle"));
 
@@ -327,12 +335,12 @@ public class ComponentTests
 		UnityPlayer.SetScreenSize(1000, 1000);
 		Transform human = Make("humanObject").transform;
 		Transform cam = Make("camera").AddComponent<Move>().transform;
-		Drag(500, 500, 600, 500, 2);
-		Assert.Equal(350, human.localEulerAngles.y, 2);
-		// the gap 200 to 400 halves the distance and the midpoint moves 100 px right and up; the
-		// first lift saved moveY (-1.5) as moveY0, so y is -(0.1 - 1.5)
+		// the first pinch: the gap 200 to 400 halves the distance and the midpoint moves 100 px
+		// right and up from the start height 1.5, so y is -(0.1 - 1.5)
 		Pinch(250, 650, 600);
 		Near(new Vector3(-0.05f, 1.4f, -2.5f), cam.position);
+		Drag(500, 500, 600, 500, 2);
+		Assert.Equal(350, human.localEulerAngles.y, 2);
 		Pinch(300, 500);
 		Near(new Vector3(-0.05f, 1.4f, -2.5f), cam.position);
 	}
@@ -347,9 +355,10 @@ public class ComponentTests
 		Drag(500, 50, 600, 50, 2);
 		Assert.Equal(10, human.localEulerAngles.y, 2);
 		Drag(900, 200, 900, 700);
-		Near(new Vector3(0, -1.5f, -2.5f), cam.position);
-		Drag(500, 500, 340, 500);
-		Near(new Vector3(0.125f, -1.5f, -2.5f), cam.position);
+		Near(new Vector3(0, 1.5f, -2.5f), cam.position);
+		// the pan follows the finger on both axes, scaled by 2.5 / 3.2
+		Drag(500, 500, 340, 660);
+		Near(new Vector3(0.125f, 1.375f, -2.5f), cam.position);
 	}
 
 	[Fact]
@@ -365,8 +374,9 @@ public class ComponentTests
 		Assert.Equal(350, human.localEulerAngles.y, 2);
 		Pinch(200, 600);
 		Near(new Vector3(-0.025f, 1.5f, -2.5f), cam.position);
-		Pinch(200, 600);
-		Assert.Equal(-0.625f, cam.position.z, 3);
+		// closing the fingers from 200 to 150 px after the lift moves the camera away
+		Pinch(325, 475);
+		Assert.Equal(-10f / 3, cam.position.z, 3);
 	}
 
 	[Fact]
@@ -393,6 +403,8 @@ public class ComponentTests
 		Near(new Vector3(0, 1.2f, 4.5f), cam.transform.localPosition);
 		Near(new Vector3(3, 180, 0), cam.transform.localEulerAngles);
 		Assert.Equal(30, cam.fieldOfView);
+		Drag(900, 500, 900, 450);
+		Assert.Equal(35, cam.fieldOfView, 3);
 		Touches(T(950, 950, TouchPhase.Began));
 		Assert.Contains("cvsfullscreen", UnityPlayer.AndroidCalls);
 	}

@@ -57,20 +57,15 @@ public class TextureTests : IDisposable
 	[Fact]
 	public void SetTextModelPutsTheTextureOnTheWornModelsMaterial()
 	{
-		// The texture is the whole "model@..." name; its download has a fixed host, so it comes from the cache.
-		string folder = TestScene.NewFolder();
-		File.WriteAllText(Path.Combine(folder, "b2_us@1-2"), "{\"assets\":[{\"type\":\"Texture2D\",\"name\":\"b2_us@1-2\",\"width\":5,\"height\":4}]}");
-		TestScene.Start(folder);
-		VersionEntry entry = new VersionEntry { name = "b2_us@1-2", hashcode = "1", version = 1 };
-		AvatarSys.instance.serverVersion.AddOne(entry);
-		AvatarSys.instance.localVersion.AddOne(entry);
-		TestScene.Send("SetText_Model", "b2_us@1-2");
+		TestScene.Start();
+		TestScene.Send("SetText_Model", "b2_us@HB");
 		Assert.Contains("ShowList dont contains modelName:b2_us", TestScene.Errors()[0]);
 		TestScene.Send("S_Model", "b2_us_1-1");
 		UnityPlayer.AndroidCalls.Clear();
-		TestScene.Send("SetText_Model", "b2_us@1-2");
-		Assert.Equal("b2_us@1-2", TestScene.MainTexture("b2_us"));
+		TestScene.Send("SetText_Model", "b2_us@HB");
+		Assert.Equal("b2_us@HB", TestScene.MainTexture("b2_us"));
 		Assert.Equal(new[] { "sucess3d,1" }, UnityPlayer.AndroidCalls);
+		Assert.False(AvatarSys.instance.IsNeedDownload("b2_us@HB"));
 	}
 
 	[Fact]
