@@ -131,6 +131,11 @@ public class BodyTests
 	public void GarmentCommandsSetTheirAnimatorParameters()
 	{
 		TestScene.Start();
+		// a text that does not fit the method is logged for each receiver, and the next command still runs
+		TestScene.Send("SetTshit", "abc");
+		TestScene.Send("Screenshot", "0,0,64,32");
+		string tshirt = "Error: SendMessage SetTshit: 'abc' is not a Boolean";
+		Assert.Equal(new[] { tshirt, tshirt, "Error: SendMessage Screenshot: '0,0,64,32' is not a Rect" }, TestScene.Errors());
 		TestScene.Send("SetTshit", "true");
 		TestScene.Send("RollSleeves", "2");
 		TestScene.Send("RollSleeves1", "3");

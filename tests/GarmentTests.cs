@@ -112,6 +112,7 @@ public class GarmentTests
 		Assert.Equal("c8_m06_a_1", TestScene.MainTexture("c8_m06_a_5"));
 		TestScene.Send("S_Model", "c5_m01_b4_1");
 		Assert.True(TestScene.Worn("c8_m06_a_4") && !TestScene.Worn("c8_m06_a_5"));
+		Assert.Equal("c8_m06_a_1", TestScene.MainTexture("c8_m06_a_4"));
 
 		// Worn again it comes off; put on over the trousers it is the _4 shape at once.
 		TestScene.Send("S_Model", "c8_m06_a_1");

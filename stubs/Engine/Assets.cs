@@ -26,7 +26,7 @@ namespace UnityEngine
             if (Scene.assetCache.TryGetValue(key, out Object cached) && cached && type.IsInstanceOfType(cached)) return cached;
             Object asset = null;
             if (File.Exists(file + ".prefab") && type.IsAssignableFrom(typeof(GameObject)))
-                asset = AssetLoader.BuildPrefab(JObject.Parse(File.ReadAllText(file + ".prefab")), null);
+                asset = AssetLoader.BuildPrefab(JObject.Parse(File.ReadAllText(file + ".prefab")), null, new Dictionary<string, Material>());
             else if (File.Exists(file + ".asset") && typeof(ScriptableObject).IsAssignableFrom(type))
                 asset = AssetLoader.ReadAsset(File.ReadAllText(file + ".asset"), type, Path.GetFileName(path));
             else if (File.Exists(file + ".png") && type == typeof(Sprite))
@@ -73,6 +73,7 @@ namespace UnityEngine
             catch (JsonException) { return null; }
             if (!(root["assets"] is JArray entries)) return null;
             var textures = new Dictionary<string, Texture2D>();
+            var materials = new Dictionary<string, Material>();
             var bundle = new AssetBundle { m_Assets = new List<Object>() };
             foreach (JObject e in entries.OfType<JObject>().Where(e => (string)e["type"] == "Texture2D"))
             {
@@ -80,7 +81,7 @@ namespace UnityEngine
                 textures[tex.name] = tex;
             }
             foreach (JObject e in entries.OfType<JObject>())
-                bundle.m_Assets.Add((string)e["type"] == "Texture2D" ? textures[(string)e["name"]] : AssetLoader.BuildPrefab(e, textures));
+                bundle.m_Assets.Add((string)e["type"] == "Texture2D" ? textures[(string)e["name"]] : AssetLoader.BuildPrefab(e, textures, materials));
             return bundle;
         }
 
@@ -130,10 +131,11 @@ namespace UnityEngine
     internal static class AssetLoader
     {
         // A node tree as asset GameObjects; bundle textures are found by name, other textures in Resources.
-        internal static GameObject BuildPrefab(JObject node, Dictionary<string, Texture2D> bundleTextures)
+        // Materials of one name are one Material across the bundle, as one material asset is in Unity.
+        internal static GameObject BuildPrefab(JObject node, Dictionary<string, Texture2D> bundleTextures, Dictionary<string, Material> bundleMaterials)
         {
             var skins = new List<KeyValuePair<SkinnedMeshRenderer, JObject>>();
-            GameObject root = BuildNode(node, null, skins, bundleTextures);
+            GameObject root = BuildNode(node, null, skins, bundleTextures, bundleMaterials);
             var byName = new Dictionary<string, Transform>();
             foreach (GameObject go in Scene.Subtree(root)) byName.TryAdd(go.name, go.transform);
             foreach (var skin in skins)
@@ -150,7 +152,7 @@ namespace UnityEngine
         }
 
         static GameObject BuildNode(JObject n, Transform parent, List<KeyValuePair<SkinnedMeshRenderer, JObject>> skins,
-            Dictionary<string, Texture2D> textures)
+            Dictionary<string, Texture2D> textures, Dictionary<string, Material> materials)
         {
             GameObject go = GameObject.CreateAsset((string)n["name"]);
             if (parent != null) go.transform.SetParent(parent, false);
@@ -164,14 +166,14 @@ namespace UnityEngine
                     case "SkinnedMeshRenderer":
                         var smr = go.AddComponent<SkinnedMeshRenderer>();
                         if (c["mesh"] != null) smr.sharedMesh = ReadMesh((JObject)c["mesh"]);
-                        smr.sharedMaterials = ReadMaterials(c["materials"], textures);
+                        smr.sharedMaterials = ReadMaterials(c["materials"], textures, materials);
                         skins.Add(new KeyValuePair<SkinnedMeshRenderer, JObject>(smr, c));
                         break;
                     case "MeshFilter":
                         go.AddComponent<MeshFilter>().sharedMesh = ReadMesh((JObject)c["mesh"]);
                         break;
                     case "MeshRenderer":
-                        go.AddComponent<MeshRenderer>().sharedMaterials = ReadMaterials(c["materials"], textures);
+                        go.AddComponent<MeshRenderer>().sharedMaterials = ReadMaterials(c["materials"], textures, materials);
                         break;
                     case "Animator":
                         go.AddComponent<Animator>();
@@ -184,7 +186,7 @@ namespace UnityEngine
                 }
             }
             foreach (JObject child in (n["children"] ?? new JArray()).OfType<JObject>())
-                BuildNode(child, go.transform, skins, textures);
+                BuildNode(child, go.transform, skins, textures, materials);
             if (n["active"] != null && !(bool)n["active"]) go.SetActive(false);
             return go;
         }
@@ -211,16 +213,19 @@ namespace UnityEngine
             return mesh;
         }
 
-        static Material[] ReadMaterials(JToken list, Dictionary<string, Texture2D> textures)
+        static Material[] ReadMaterials(JToken list, Dictionary<string, Texture2D> textures, Dictionary<string, Material> materials)
         {
             return (list ?? new JArray()).Select(j =>
             {
-                var mat = new Material(Shader.Find((string)j["shader"] ?? "Standard")) { name = (string)j["name"] };
+                string name = (string)j["name"];
+                if (name != null && materials.TryGetValue(name, out Material shared)) return shared;
+                var mat = new Material(Shader.Find((string)j["shader"] ?? "Standard")) { name = name };
                 string tex = (string)j["texture"];
                 if (tex != null)
                     mat.mainTexture = textures != null && textures.TryGetValue(tex, out Texture2D t) ? t : Resources.Load<Texture2D>(tex);
                 if (j["color"] != null) mat.color = ReadColor(j["color"]);
                 if (j["renderQueue"] != null) mat.renderQueue = (int)j["renderQueue"];
+                if (name != null) materials[name] = mat;
                 return mat;
             }).ToArray();
         }

@@ -162,7 +162,15 @@ namespace UnityEngine
                 ParameterInfo[] ps = m.GetParameters();
                 object arg = value;
                 if (ps.Length == 1 && fromHost && value is string s && ps[0].ParameterType != typeof(string))
-                    arg = Convert.ChangeType(s.Trim(), ps[0].ParameterType, CultureInfo.InvariantCulture);
+                {
+                    // A text that does not fit the parameter is logged and the method is not called.
+                    try { arg = Convert.ChangeType(s.Trim(), ps[0].ParameterType, CultureInfo.InvariantCulture); }
+                    catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
+                    {
+                        Debug.LogError("SendMessage " + method + ": '" + s + "' is not a " + ps[0].ParameterType.Name);
+                        continue;
+                    }
+                }
                 mb.CallMessage(method, ps.Length == 0 ? new object[0] : new[] { arg });
             }
             return found;
