@@ -80,7 +80,7 @@ public class AnimatorByOnlyObject : MonoBehaviour{
 				this.gameObject.transform.localEulerAngles = new Vector3(0, _curRation%360, 0);
 				this.gameObject.SetActive(true);
 				Debug.Log( "::: "+_CrossFadeClip);
-				myAnim.CrossFade("walk1", 0.04f,0,1.0f);
+				myAnim.CrossFade(_CrossFadeClip, 0.04f,0,1.0f);
 				// Camera step per second is 0.0374 * 30 = about 1.12 units, so the motion does not
 				// depend on frame rate.
 				_cameraZ -= 0.0374f*Time.deltaTime* _cameraMoveSpeed;

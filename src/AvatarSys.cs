@@ -434,7 +434,7 @@ private int pointIndex =0;
                         for (int i = this.bulidList.Count - 1; i >= 0; i--) {
                             boneParent = this.CreateBoneNode (this.bulidList[i], boneParent);
                             this.buildedList.Add (boneParent);
-                            this.buildedList.Sort ();
+                            this.buildedList.Sort ((a, b) => string.CompareOrdinal (a.name, b.name));
                             this.hips.Add (boneParent);
                         }
                     } else {

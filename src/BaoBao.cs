@@ -128,6 +128,10 @@ public class BaoBao : DecorationsBase
             {
                 //如果需要换模，那么加载新模型
                 Transform dst = await ShowModelAtPosition(texName, modelName, index);
+                if (dst == null)
+                {
+                    return;
+                }
 
                 //现有物品销毁，重赋值
                 ObjectPool.my.MeshDspawn(exist.mModel.gameObject);

@@ -41,8 +41,7 @@ public class CameraAnimationControl :MonoBehaviour
 
 	public int CurrStage {
 		set {
-			// The stage only ever increases, so the assignment of 0 in Reset leaves currStage
-			// unchanged.
+			// The stage only ever increases here; Reset sets currStage back to 0 itself.
 			if(value>currStage){
 				currStage = value;
 				Debug.Log("currStage======================"+currStage +" Time==="+(Time.realtimeSinceStartup - time));
@@ -104,7 +103,7 @@ public class CameraAnimationControl :MonoBehaviour
 	}
 
 	public void Reset(){
-		CurrStage = 0;
+		currStage = 0;
 		walkCount = 0;
 		percentage = 0;
 	}

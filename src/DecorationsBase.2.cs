@@ -186,6 +186,7 @@ public class DecorationsBase
         {
             //如果已加载相同饰品，进行贴图替换
             var tex = await GetTexture(texName);
+            if (tex == null) return;
             ReplaceTexture(sameData.mModel.gameObject, tex);
             sameData.mTexName = texName;
             AvatarSys.instance.UpdateLocalVersion(texName);
@@ -196,14 +197,19 @@ public class DecorationsBase
             int index = GetNextPositionIndex(type);
 
             // A worn item of the same category keeps its slot for the newcomer, overriding the
-            // sequence choice. The free slot found above may be -1 when every slot is taken, and
-            // is only usable if this replacement happens.
+            // sequence choice. The free slot found above is -1 when every slot is taken; without
+            // such an item the decoration is not worn.
             var r3 = record.FindLast(r => r.mTexName.StartsWith(prefix));
             if (r3 != null)
             {
                 index = r3.positionIndex;
                 record.Remove(r3);
                 ObjectPool.my.MeshDspawn(r3.mModel.gameObject);
+            }
+            else if (index == -1)
+            {
+                Debug.LogError("所有位置均已佩戴饰品，无法继续佩戴。");
+                return;
             }
             else
                 DecorationsManager.instance.RemoveSameLayerModel(prefix, resourceName);
@@ -260,9 +266,12 @@ public class DecorationsBase
             if (matTex.name != texName)
             {
                 var tex = await GetTexture(texName);
-                // Returning null here leaves the spawned object inactive and unrecorded without
-                // despawning it.
-                if (tex == null) return null;
+                // A failed load returns the spawned object to the pool.
+                if (tex == null)
+                {
+                    ObjectPool.my.MeshDspawn(go);
+                    return null;
+                }
                 ReplaceTexture(go, tex);
                 AvatarSys.instance.UpdateLocalVersion(texName);
             }
@@ -270,11 +279,20 @@ public class DecorationsBase
         else
         {
             Transform model = await GetModel(modelName);
-            if (model == null) return null;
+            if (model == null)
+            {
+                // Its mesh is not this model's, so it goes back under no model's name.
+                go.name = string.Empty;
+                ObjectPool.my.MeshDspawn(go);
+                return null;
+            }
             ChangeMesh(model.gameObject, go);
             var tex = await GetTexture(texName);
             if (tex == null)
+            {
+                ObjectPool.my.MeshDspawn(go);
                 return null;
+            }
             ReplaceTexture(go, tex);
             AvatarSys.instance.UpdateLocalVersion(modelName);
             AvatarSys.instance.UpdateLocalVersion(texName);

@@ -32,11 +32,11 @@ public class DecorationsManager : MonoBehaviour
         DecorationsBase ShouBiao = new ShouBiao(prefabRicate);
         decorationDic["sb"] = ShouBiao;
         DecorationsBase BaoBao = new BaoBao(prefabRicate);
-        // Both handbag keys share one BaoBao instance, so it is iterated twice in every loop over
-        // Values: Init, Update, ShowPose and RemoveAll run twice on it.
+        // Both handbag keys share one BaoBao instance, so the loops over Values take each
+        // decoration once.
         decorationDic["bbn"] = BaoBao;
         decorationDic["bbl"] = BaoBao;
-        foreach (var item in decorationDic.Values)
+        foreach (var item in decorationDic.Values.Distinct())
         {
             // Every decoration is attached under the avatar's hips, so AvatarSys must have set
             // hips before this Start runs.
@@ -46,7 +46,7 @@ public class DecorationsManager : MonoBehaviour
 
     private void Update()
     {
-        foreach (var item in decorationDic.Values)
+        foreach (var item in decorationDic.Values.Distinct())
         {
             item.Update();
         }
@@ -54,7 +54,7 @@ public class DecorationsManager : MonoBehaviour
 
     public void PlayHandBagPose()
     {
-        foreach (var item in decorationDic.Values)
+        foreach (var item in decorationDic.Values.Distinct())
         {
             item.ShowPose();
         }
@@ -105,7 +105,7 @@ public class DecorationsManager : MonoBehaviour
 
     public void RemoveSameLayerModel(string prefix)
     {
-        foreach (var item in decorationDic.Values)
+        foreach (var item in decorationDic.Values.Distinct())
         {
             // Stops at the first decoration that reports a removal, so at most one is cleared per
             // call.
@@ -120,9 +120,9 @@ public class DecorationsManager : MonoBehaviour
     {
         foreach (var item in decorationDic)
         {
-            // The decoration whose key equals resourceName is skipped; the asset controller is
+            // The decoration of that resourceName is skipped; the asset controller is
             // asked to remove only when no decoration removed anything.
-            if (item.Key != resourceName && item.Value.RemoveSameLayerModel(prefix))
+            if (item.Value.resourceName != resourceName && item.Value.RemoveSameLayerModel(prefix))
             {
                 return;
             }
@@ -131,7 +131,7 @@ public class DecorationsManager : MonoBehaviour
     }
     public void RemoveAll()
     {
-        foreach (var item in decorationDic.Values)
+        foreach (var item in decorationDic.Values.Distinct())
         {
             item.RemoveAll();
         }

@@ -50,16 +50,18 @@ public class Knot : MonoBehaviour
 			{
 				modelKnotTrans = t;
 				Debug.Log("modelKnotTrans==" + modelKnotTrans.name);
-				return;
+				break;
 			}
 		}
-		humanKnotTrans = Instantiate(modelKnotTrans.gameObject).transform;
+		if (modelKnotTrans != null)
+			humanKnotTrans = Instantiate(modelKnotTrans.gameObject).transform;
 	}
 
 	public void ChangePosition()
 	{
-		// Every call makes a new copy and replaces the reference; earlier copies stay in the
-		// scene.
+		// Every call makes a new copy and replaces the reference; the earlier copy is destroyed.
+		if (humanKnotTrans != null)
+			Destroy(humanKnotTrans.gameObject);
 		humanKnotTrans = Instantiate(modelKnotTrans.gameObject).transform;
 		humanKnotTrans.parent = humanKnotParent;
 		humanKnotTrans.localPosition = modelKnotTrans.localPosition;

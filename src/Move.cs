@@ -66,7 +66,7 @@ public class Move : MonoBehaviour
         if (Input.touchCount == 2)
         {
             //开始
-            if (Input.GetTouch(0).phase == TouchPhase.Began && Input.GetTouch(1).phase == TouchPhase.Began)
+            if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began)
             {
                 Pos0 = Input.GetTouch(0).position;
                 Pos1 = Input.GetTouch(1).position;

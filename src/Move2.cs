@@ -68,7 +68,7 @@ public class Move2 : MonoBehaviour
         if (Input.touchCount == 2)
         {
             //开始
-            if (Input.GetTouch(0).phase == TouchPhase.Began && Input.GetTouch(1).phase == TouchPhase.Began)
+            if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began)
             {
                 X0 = Input.GetTouch(0).position.x;
                 Y0 = Input.GetTouch(0).position.y;

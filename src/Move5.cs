@@ -152,6 +152,7 @@ public class Move5 : MonoBehaviour
     /// all report to OnComplete.
     /// </summary>
     public void TransformFunc(int type, float posX, float posY, float posZ, float rotationX, float rotationY, float rotationz, float fieldView, float time = 0.5f){
+        isPlaying = true;
         if (type == 0) {
             target.transform.localPosition = new Vector3(0, 0, 0);
             target.transform.localEulerAngles = new Vector3(0, 0, 0);
@@ -173,9 +174,9 @@ public class Move5 : MonoBehaviour
                     "oncomplete", "OnComplete"));
         }else{
             iTween.Stop(target.gameObject);
-            iTween.MoveTo(target.gameObject, iTween.Hash("position", new Vector3(posX, posY, posZ), "time", time, "oncomplete", "OnComplete"));
+            iTween.MoveTo(target.gameObject, iTween.Hash("position", new Vector3(posX, posY, posZ), "time", time, "oncomplete", "OnComplete", "oncompletetarget", this.gameObject));
 
-            iTween.RotateTo(target.gameObject, iTween.Hash("rotation", new Vector3(rotationX, rotationY, rotationz), "time", time, "oncomplete", "OnComplete"));
+            iTween.RotateTo(target.gameObject, iTween.Hash("rotation", new Vector3(rotationX, rotationY, rotationz), "time", time, "oncomplete", "OnComplete", "oncompletetarget", this.gameObject));
 
             iTween.ValueTo(target.gameObject, iTween.Hash(
                     "from", mainCamera.fieldOfView,
@@ -183,7 +184,9 @@ public class Move5 : MonoBehaviour
                     "time", time,
                     "easetype", iTween.EaseType.linear,
                     "onupdate", "SetPercentage",
-                    "oncomplete", "OnComplete"));
+                    "onupdatetarget", this.gameObject,
+                    "oncomplete", "OnComplete",
+                    "oncompletetarget", this.gameObject));
         }
     }
 
@@ -254,13 +257,14 @@ public class Move5 : MonoBehaviour
     }
 
     /// <summary>
-    /// Relative move. moveX and moveY are fractions of the visible area. A time below 0.01 applies
-    /// the move at once. Otherwise the values are stored and played back by OnCameraTransfrom.
+    /// Relative move. moveX and moveY are fractions of the visible area. A time below 0.01, or mode
+    /// 0, applies the move at once. Otherwise the values are stored and played back by
+    /// OnCameraTransfrom.
     /// </summary>
     void CameraTransform(float moveX, float moveY, float fieldView, float rotationAngle, float time = 0.5f, int mode = 0){
         // movePos is the visible height at distance VD.
         movePos = 2 * VD * Mathf.Tan(this.fieldView / 2 * Mathf.Deg2Rad);
-        if (time < 0.01f) {
+        if (time < 0.01f || mode == 0) {
             // Multiplying and then dividing by Screen.width cancels out. With aspect 1.78, moveX
             // 0.1 at height 2.41 gives 0.43 units.
             float dX = moveX * Screen.width / Screen.width * movePos * assept;
@@ -288,6 +292,7 @@ public class Move5 : MonoBehaviour
             tmpFieldView = Mathf.Clamp(mainCamera.fieldOfView + fieldView, 1, 100) - mainCamera.fieldOfView;
             angle = rotationAngle;
             this.time = time;
+            timer = 0;
             isRotation = true;
         }
     }
@@ -628,9 +633,9 @@ public class Move5 : MonoBehaviour
         }
 
         if (Input.touchCount > 1) {
-            // On the first two-finger frame, the baseline is reset so the old positions don't
-            // cause a zoom jump.
-            if (isSingleFinger) {
+            // On the first two-finger frame, or when the second finger lands, the baseline is reset
+            // so the old positions don't cause a zoom jump.
+            if (isSingleFinger || Input.GetTouch(1).phase == TouchPhase.Began) {
                 oldPos1 = Input.GetTouch(0).position;
                 oldPos2 = Input.GetTouch(1).position;
             }

@@ -56,10 +56,9 @@ public class SpecialClothBase
 			if (texture != null) {
 				ReplaceTexture (r.mModel.gameObject, texture);
 				r.mTexName = texName;
+				// The local version is updated only when the texture loaded.
+				AvatarSys.instance.UpdateLocalVersion (texName);
 			}
-
-			// The local version is updated even when the texture failed to load.
-			AvatarSys.instance.UpdateLocalVersion (texName);
 			return;
 		} else {
 			//本身effect下可能有模型，就需要先移除掉一个
@@ -96,15 +95,16 @@ public class SpecialClothBase
 			r.mModel = instance.transform;
 			r.mTexName = texName;
 			record.Add (r);
-			AvatarSys.instance.UpdateLocalVersion (texName);
+			if (texture != null)
+				AvatarSys.instance.UpdateLocalVersion (texName);
 		} else {
 			Debug.LogError ("showName not find, showName="+showName);
 		}
 	}
 
 	/// <summary>
-	/// Re-activates and records the cached template itself rather than a fresh instance, so the
-	/// record then points at an object owned by clothDic.
+	/// Puts the worn skirt back in the pool and records a fresh instance of the shape for the worn
+	/// trousers.
 	/// </summary>
 	public void RefreshPosition ()
 	{
@@ -114,8 +114,11 @@ public class SpecialClothBase
 			string showName = modelName + manager.GetPostfixByPantsName ();
 			GameObject show = GetShowModelByPants (modelName, showName);
 			if (show != null) {
-				show.SetActive (true);
-				r.mModel = show.transform;
+				manager.Dspawn (r.mModel.gameObject);
+				GameObject instance = manager.Create (show.name);
+				ChangeMesh (show, instance);
+				instance.SetActive (true);
+				r.mModel = instance.transform;
 			}
 		}
 	}
@@ -241,8 +244,11 @@ public class SpecialClothBase
 	/// <param name="showName">配搭时的显示名字. eg.c8_m06_a_4</param>
 	protected GameObject GetShowModelByPants (string modelName, string showName)
 	{
-		// Throws when modelName was never loaded, for example after GetModel failed.
-		List<GameObject> gos = clothDic [modelName];
+		// Null when modelName was never loaded, for example after GetModel failed.
+		List<GameObject> gos;
+		if (!clothDic.TryGetValue (modelName, out gos)) {
+			return null;
+		}
 		for (int i = 0; i < gos.Count; i++) {
 			if (gos [i].name == showName) {
 				return gos [i];

@@ -19,7 +19,7 @@ public class Vector3Test : MonoBehaviour
     public Vector3 centerPoint = new Vector3(0, 5, 0);
     void Update()
     {
-        Vector3 center = sunrise.position + sunset.position * .5f;
+        Vector3 center = (sunrise.position + sunset.position) * .5f;
         Debug.DrawLine(Vector3.zero,sunrise.position,Color.yellow);
         Debug.DrawLine(Vector3.zero, sunset.position, Color.yellow);
         Debug.DrawLine(sunrise.position, sunset.position, Color.yellow);
@@ -33,7 +33,7 @@ public class Vector3Test : MonoBehaviour
         var Rvec = sunrise.position - center;
         var Svec = sunset.position - center;
         //move object
-        transform.position = Vector3.Slerp(Rvec, Svec, Time.time);
+        transform.position = Vector3.Slerp(Rvec, Svec, (Time.time - startTime) / journeyTime);
         transform.position += center;
     }
 }

@@ -46,15 +46,15 @@ public class CameraTests
 		TestScene.Send("A_Camera", "1,0.2,0,0,0,90,0,20");
 		Placed(TestScene.Human, new Vector3(0.2f, 0, 0), new Vector3(0, 90, 0));
 		Placed(Cam, new Vector3(0, 0.85f, 4.5f), new Vector3(0, 180, 0));
-		Assert.Equal(30, Fov);
+		Assert.Equal(20, Fov, 3);
 
-		UnityPlayer.UnitySendMessage(FittingRoomScene.MainObject, "A_Camera", "0,0.1,1.2,3,5,170,0,20,1");
+		UnityPlayer.UnitySendMessage(FittingRoomScene.MainObject, "A_Camera", "0,0.1,1.2,3,5,170,0,40,1");
 		TestScene.Frames(15);
 		Placed(TestScene.Human, Vector3.zero, Vector3.zero);
-		Assert.InRange(Fov, 20.5f, 29.5f);
+		Assert.InRange(Fov, 20.5f, 39.5f);
 		TestScene.Frames(20);
 		Placed(Cam, new Vector3(0.1f, 1.2f, 3), new Vector3(5, 170, 0));
-		Assert.Equal(20, Fov, 3);
+		Assert.Equal(40, Fov, 3);
 		Assert.Empty(TestScene.Errors());
 	}
 
@@ -65,6 +65,11 @@ public class CameraTests
 		ExternalFunction.instance.A_CameraAdd(0, 0, 0.1f, 5, 90, 0, 1);
 		Placed(Cam, new Vector3(4.5f, 0.85f - 0.1f * Height, 0), new Vector3(0, 270, 0));
 		Assert.Equal(35, Fov, 3);
+
+		// mode 0 changes at once whatever the time
+		Start();
+		ExternalFunction.instance.A_CameraAdd(0, 0, 0.1f, 5, 90, 0.5f, 0);
+		Placed(Cam, new Vector3(4.5f, 0.85f - 0.1f * Height, 0), new Vector3(0, 270, 0));
 
 		Start();
 		ExternalFunction.instance.A_CameraAdd(0, 0, 0.1f, 5, 90, 0.5f, 2);

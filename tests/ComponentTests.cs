@@ -36,6 +36,15 @@ public class ComponentTests
 		Touches(T(a1, y1, TouchPhase.Ended), T(b1, y1, TouchPhase.Ended, 1));
 	}
 
+	// As Pinch, but the second finger lands a frame after the first.
+	static void LatePinch(float a0, float b0, float a1, float b1)
+	{
+		Touches(T(a0, 500, TouchPhase.Began));
+		Touches(T(a0, 500, TouchPhase.Stationary), T(b0, 500, TouchPhase.Began, 1));
+		Touches(T(a1, 500, TouchPhase.Moved), T(b1, 500, TouchPhase.Moved, 1));
+		Touches(T(a1, 500, TouchPhase.Ended), T(b1, 500, TouchPhase.Ended, 1));
+	}
+
 	// The object at that path, made where missing.
 	static GameObject Make(string path, Vector3 position = default(Vector3))
 	{
@@ -109,6 +118,7 @@ public class ComponentTests
 		anim.Play("mration90", 0, 1.5f);
 		Frames(1);
 		Assert.Equal(180, model.transform.localEulerAngles.y, 2);
+		Assert.True(InState(anim, "Base Layer.mwalk1"));
 
 		UnityPlayer.Click(new Vector2(100, 40));
 		Frames(1);
@@ -301,6 +311,10 @@ public class ComponentTests
 		Frames(30);
 		Near(new Vector3(7, 1, 5), cam.transform.position);
 		LooksAt(cam.transform, new Vector3(7, 1, 0));
+
+		control.Reset();
+		go.SendMessage("AnimationEvent", "1,1");
+		Assert.Equal(1, control.CurrStage);
 	}
 
 	[Fact]
@@ -343,6 +357,9 @@ public class ComponentTests
 		Assert.Equal(350, human.localEulerAngles.y, 2);
 		Pinch(300, 500);
 		Near(new Vector3(-0.05f, 1.4f, -2.5f), cam.position);
+		// the gap 100 to 200 from the frame the second finger lands halves the distance again
+		LatePinch(400, 500, 350, 550);
+		Near(new Vector3(-0.05f, 1.4f, -1.25f), cam.position);
 	}
 
 	[Fact]
@@ -377,6 +394,8 @@ public class ComponentTests
 		// closing the fingers from 200 to 150 px after the lift moves the camera away
 		Pinch(325, 475);
 		Assert.Equal(-10f / 3, cam.position.z, 3);
+		LatePinch(400, 500, 350, 550);
+		Assert.Equal(-5f / 3, cam.position.z, 3);
 	}
 
 	[Fact]

@@ -99,6 +99,15 @@ public class DecorationTests
 		Assert.Equal("Error: 没有佩戴名字为e_jz_01_2的饰品", errors[2]);
 		// The bag's move is async void: its refusal escapes the manager's catch and is logged as an exception.
 		Assert.StartsWith("Exception: ArgumentOutOfRangeException", errors[3]);
+
+		// a move whose new model does not load leaves the bag in its slot
+		string server = TestScene.NewFolder();
+		System.IO.File.WriteAllText(System.IO.Path.Combine(server, "e_bbn_01_j.assetbundle"), "{\"assets\":[]}");
+		TestScene.Send("SetAndroidURL", new System.Uri(server + "/").AbsoluteUri + "{0}");
+		UnityPlayer.Logs.Clear();
+		TestScene.Send("PlayStaticPose", "dress2_e_bbn_01_1");
+		Assert.Equal(before, WornOn());
+		Assert.Equal(new[] { "Error: Load model is null=e_bbn_01_j" }, TestScene.Errors());
 	}
 
 	[Fact]

@@ -52,6 +52,17 @@ public class GarmentTests
 		Assert.True(TestScene.Worn("b2_us"));
 		Assert.Equal("b2_us_1-1", TestScene.MainTexture("b2_us"));
 		Assert.Empty(TestScene.Errors());
+
+		// a body that lacks two of the top's bones gets both, each under its own parent
+		TestScene.Start(persistent);
+		Transform bone = ScalingOfModel.GetTransformByName("H111111112");
+		AvatarSys.instance.hips.Remove(bone);
+		UnityEngine.Object.DestroyImmediate(bone.gameObject);
+		TestScene.Send("S_Model", "b2_us_1-1");
+		Assert.True(TestScene.Worn("b2_us"));
+		Assert.Equal("H1111", ScalingOfModel.GetTransformByName("H111111112").parent.name);
+		Assert.Equal("H1111", ScalingOfModel.GetTransformByName("H11112").parent.name);
+		Assert.Empty(TestScene.Errors());
 	}
 
 	[Fact]
@@ -120,6 +131,14 @@ public class GarmentTests
 		TestScene.Send("S_Model", "c8_m06_a_1");
 		Assert.True(TestScene.Worn("c8_m06_a_4") && !TestScene.Worn("c8_m06_a_5"));
 		Assert.Equal("c8_m06_a_1", TestScene.MainTexture("c8_m06_a_4"));
+
+		// a skirt whose bundle does not load is reported as not found
+		string server = CopyServer();
+		File.WriteAllText(Path.Combine(server, "c8_m06_a.assetbundle"), "not a bundle");
+		TestScene.Start();
+		TestScene.Send("SetAndroidURL", Url(server));
+		TestScene.Send("S_Model", "c8_m06_a_1");
+		Assert.Equal(new[] { "Error: 加载模型失败", "Error: showName not find, showName=c8_m06_a_5" }, TestScene.Errors());
 	}
 
 	[Fact]

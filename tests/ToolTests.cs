@@ -43,6 +43,12 @@ public class ToolTests
 		manager.Init();
 		Assert.Equal("Log: 1", UnityPlayer.Logs[0]);
 		Assert.Same(stone, knot.modelKnotTrans);
+		Assert.Equal("stone(Clone)", knot.humanKnotTrans.name);
+		Knot lost = new GameObject("lost").AddComponent<Knot>();
+		lost.modelRoot = ring.transform;
+		lost.modelKnotName = "none";
+		lost.Init();
+		Assert.Null(lost.modelKnotTrans);
 
 		manager.SetPositionByMesh();
 		Vector3 before = knot.pos;
@@ -233,9 +239,12 @@ public class ToolTests
 		swing.sunrise.position = new Vector3(2, 0, 0);
 		swing.sunset = new GameObject("sunset").transform;
 		swing.sunset.position = new Vector3(0, 2, 0);
+		// the arc is about the midpoint moved one unit toward the line, from the frame it starts
 		TestScene.Frames(1, 0.5f);
-		Near(new Vector3(2.1813f, 1.4432f, 0), swing.transform.position);
-		TestScene.Frames(2, 0.5f);
+		Near(new Vector3(2, 0, 0), swing.transform.position);
+		TestScene.Frames(1, 0.5f);
+		Near(new Vector3(1.5176f, 1.5176f, 0), swing.transform.position);
+		TestScene.Frames(1, 0.5f);
 		Near(new Vector3(0, 2, 0), swing.transform.position);
 	}
 

@@ -21,6 +21,8 @@ public class iTween : MonoBehaviour
     EaseType easeType;
     string onUpdate;
     string onComplete;
+    GameObject onUpdateTarget;
+    GameObject onCompleteTarget;
     bool started;
     bool finished;
     Vector3 from;
@@ -46,7 +48,8 @@ public class iTween : MonoBehaviour
         Add(target, Kind.Rotate, args).to = (Vector3)args["rotation"];
     }
 
-    // Calls "onupdate" on the target with each value (callbacks need no receiver there).
+    // Calls "onupdate" on the target, or on "onupdatetarget", with each value (callbacks need no
+    // receiver there).
     public static void ValueTo(GameObject target, Hashtable args)
     {
         iTween tween = Add(target, Kind.Value, args);
@@ -64,6 +67,8 @@ public class iTween : MonoBehaviour
         tween.easeType = args.ContainsKey("easetype") ? (EaseType)args["easetype"] : EaseType.easeOutExpo;
         tween.onUpdate = args["onupdate"] as string;
         tween.onComplete = args["oncomplete"] as string;
+        tween.onUpdateTarget = args["onupdatetarget"] as GameObject ?? target;
+        tween.onCompleteTarget = args["oncompletetarget"] as GameObject ?? target;
         return tween;
     }
 
@@ -95,8 +100,8 @@ public class iTween : MonoBehaviour
         finished = true;
         if (kind == Kind.Move) SetVector(to);
         if (kind == Kind.Rotate) SetVector(to);
-        if (kind == Kind.Value && onUpdate != null) gameObject.SendMessage(onUpdate, toValue, SendMessageOptions.DontRequireReceiver);
-        if (onComplete != null) gameObject.SendMessage(onComplete, null, SendMessageOptions.DontRequireReceiver);
+        if (kind == Kind.Value && onUpdate != null) onUpdateTarget.SendMessage(onUpdate, toValue, SendMessageOptions.DontRequireReceiver);
+        if (onComplete != null) onCompleteTarget.SendMessage(onComplete, null, SendMessageOptions.DontRequireReceiver);
         Destroy(this);
     }
 
@@ -108,7 +113,7 @@ public class iTween : MonoBehaviour
             SetVector(new Vector3(from.x + DeltaAngle(from.x, to.x) * k, from.y + DeltaAngle(from.y, to.y) * k,
                 from.z + DeltaAngle(from.z, to.z) * k));
         }
-        if (kind == Kind.Value && onUpdate != null) gameObject.SendMessage(onUpdate, fromValue + (toValue - fromValue) * k, SendMessageOptions.DontRequireReceiver);
+        if (kind == Kind.Value && onUpdate != null) onUpdateTarget.SendMessage(onUpdate, fromValue + (toValue - fromValue) * k, SendMessageOptions.DontRequireReceiver);
     }
 
     void SetVector(Vector3 v)
