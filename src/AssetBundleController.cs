@@ -866,12 +866,13 @@ public class AssetBundleController : MonoBehaviour
     private async Task LoadAssetByServerAsync(string assetName)
     {
         string url = String.Format(SERVER_PATH_ANDROID, assetName + ".assetbundle");
+        AssetBundle ab = null;
         try
         {
             var data = await DownloadRawDataAsync(url);
             CreateAssetFile(Application.persistentDataPath, assetName, data, data.Length);
 
-            var ab = AssetBundle.LoadFromMemory(data);
+            ab = AssetBundle.LoadFromMemory(data);
             var obj = await ab.LoadAssetAsync<GameObject>(assetName);
             InitAsset(obj, assetName);
             ab.Unload(false);
@@ -879,6 +880,7 @@ public class AssetBundleController : MonoBehaviour
         }
         catch (Exception ex)
         {
+            if (ab != null) ab.Unload(false);
             ExternalFunction.ExternalCall("unityErrorMessage", "the file server does not exit !");
             Debug.LogError("download asset failed from server, url=" + url + "ex=" + ex.Message + ex.StackTrace);
             isLoad = false;
@@ -995,12 +997,11 @@ public class AssetBundleController : MonoBehaviour
     }
     public static async Task<byte[]> DownloadRawDataAsync(string url)
     {
-        var www = UnityWebRequest.Get(url);
+        using var www = UnityWebRequest.Get(url);
         www.timeout = 5;
         await www.SendWebRequest();
         var data = new byte[www.downloadHandler.data.Length];
         Array.Copy(www.downloadHandler.data, data, data.Length);
-        www.Dispose();
         return data;
     }
 

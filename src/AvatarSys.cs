@@ -571,7 +571,10 @@ private int pointIndex =0;
 
     public void DestoryUsedResources () {
         // Reuses a GC component that is still unloading, which replaces its pending callback.
-        GC GcCollect = GetComponent<GC> () ?? gameObject.AddComponent<GC> ();
+        GC GcCollect = GetComponent<GC> ();
+        if (GcCollect == null) {
+            GcCollect = gameObject.AddComponent<GC> ();
+        }
         // The callback starts a second unload pass after the first finishes.
         GcCollect.UnloadUnusedAssets (() => {
             GcCollect.UnloadUnusedAssets (null);

@@ -189,11 +189,12 @@ public class ExternalFunction : MonoBehaviour
 	{
 		byte[] bytes=null;
 		try {
-			// A new Texture2D is created on each call and is not destroyed here.
+			// A new Texture2D is created on each call and destroyed once encoded.
 			var texture = new Texture2D((int)rect.width,(int)rect.height,TextureFormat.RGB24,false);
 			texture.ReadPixels (rect, 0, 0);
 			texture.Apply ();
 		    bytes = texture.EncodeToPNG ();
+			Destroy (texture);
 		} catch (Exception e )
 		{
 		  Debug.Log(e.Message);
@@ -227,6 +228,7 @@ public class ExternalFunction : MonoBehaviour
 		texture.ReadPixels (rect, 0, 0);
 		texture.Apply ();
 		screenshotBuff = texture.EncodeToPNG ();
+		Destroy (texture);
 
 	}
 
@@ -713,9 +715,8 @@ public class ExternalFunction : MonoBehaviour
 				datas= JsonConvert.DeserializeObject<TextureData[]>(json);
 				for(int i=0;i<datas.Length;i++)
 				{
-					// A null texName throws here and aborts the rest of the array through the
-					// catch.
-					if (!string.IsNullOrEmpty (datas [i].texName.Trim ())) {
+					// An entry with no texName is skipped.
+					if (!string.IsNullOrEmpty (datas [i].texName?.Trim ())) {
 						CommandTex cTex = new CommandTex { command = datas [i].texName.Trim ().ToLower (), path = datas [i].path, isOut = isOut,sourceName=datas[i].texName};
 						AllNeedLoadTexQueue.Enqueue (cTex);
 					}
@@ -732,7 +733,7 @@ public class ExternalFunction : MonoBehaviour
 				datas= JsonConvert.DeserializeObject<TextureData[]>(json);
 				for(int i=0;i<datas.Length;i++)
 				{
-					if (!string.IsNullOrEmpty (datas [i].texName.Trim ())) {
+					if (!string.IsNullOrEmpty (datas [i].texName?.Trim ())) {
 						CommandTex cTex = new CommandTex { command = datas [i].texName.Trim ().ToLower (), path = datas [i].path};
 						AllNeedLoadTexQueue.Enqueue (cTex);
 					}
@@ -945,7 +946,7 @@ public class ExternalFunction : MonoBehaviour
 				animId=senceId;
 			}
 			int animationId=-1;
-			int.TryParse(animId,out animationId);
+			if(!int.TryParse(animId,out animationId)) animationId=-1;
 			if(animationId!=-1){
 				await AnimationController.ac.ChangeScence(animationId);
 			}

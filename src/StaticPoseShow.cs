@@ -34,7 +34,7 @@ public class StaticPoseShow : MonoBehaviour {
 	public void PlayAngle1(){
 		string modelName = AvatarSys.instance.GetSameLayerModelName ("d5");
 		if (animator) {
-			Transform trans_Shoe = transform.Find (modelName);
+			Transform trans_Shoe = string.IsNullOrEmpty (modelName) ? null : transform.Find (modelName);
 			if (trans_Shoe != null && trans_Shoe.gameObject.activeSelf && !string.IsNullOrEmpty (modelName)) {
 				AssetBundleController.assetController.AdjustShoes(modelName,false);
 			} 

@@ -427,10 +427,11 @@ public class TryOnBase : DecorationsBase
     {
         Texture2D textrue = null;
         // Uploaded face images are recorded by their path rather than their name. Each slot keeps
-        // one entry, keyed by prefix, e.g. "a0_5_3" with a path gives "a0_5".
+        // one entry, keyed by prefix, e.g. "a0_5_3" gives "a0_5"; images with a path and UserFiles
+        // textures share the a0_0 entry.
         string saveTexName = string.IsNullOrEmpty(path) ? texName : path;
         string prefix = A0_0;
-        if (!texName.Contains(SPECIAL_STRING) && !string.IsNullOrEmpty(path))
+        if (!texName.Contains(SPECIAL_STRING) && string.IsNullOrEmpty(path))
         {
             prefix = texName.Substring(0, texName.LastIndexOf('_'));
         }
@@ -454,7 +455,7 @@ public class TryOnBase : DecorationsBase
                     {
                         this.ReplaceTexture(this.a0_1.gameObject, textrue);
                     }
-                    if (texName.StartsWith(A0_5))
+                    else if (texName.StartsWith(A0_5))
                     {
                         this.ReplaceTexture(this.a0_5.gameObject, textrue);
                     }
@@ -652,8 +653,8 @@ public class TryOnBase : DecorationsBase
     }
 
     /// <summary>
-    /// Caps the cache at texMaxNum. The first texture not worn is evicted and its asset unloaded.
-    /// If all are worn, the list grows past the cap.
+    /// Caps the cache at texMaxNum. The first texture not worn on a model or the face is evicted
+    /// and its asset unloaded. If all are worn, the list grows past the cap.
     /// </summary>
     private void CacheTexture(string texName, Texture2D tex)
     {
@@ -662,7 +663,7 @@ public class TryOnBase : DecorationsBase
             for (int i = 0; i < this.loadedTexs.Count; i++)
             {
                 RecordTexData rtd = this.loadedTexs[i];
-                RecordData d = this.record.Find(r => r.mTexName == rtd.mTexName);
+                RecordData d = this.record.Find(r => r.mTexName == rtd.mTexName) ?? this.recordTexs.Find(r => r.mTexName == rtd.mTexName);
                 if (d == null)
                 {
                     loadedTexs.RemoveAt(i);

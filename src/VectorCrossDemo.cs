@@ -21,6 +21,10 @@ public class VectorCrossDemo : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (Input.GetMouseButtonDown(0))
+        {
+            oldVec = Vector3.zero;
+        }
         if (Input.GetMouseButton(0))
         {
             //鼠标点击检测
@@ -41,8 +45,8 @@ public class VectorCrossDemo : MonoBehaviour
         // Offsets are taken from the wheel position cached in Start, which stays zero if no
         // "Wheel" object was found.
         currVec = pos - wheelPos;
-        // The sign of the cross product's z picks the turn direction. On the first drag oldVec is
-        // zero, so both cross and angle are zero and nothing turns.
+        // The sign of the cross product's z picks the turn direction. On the first frame of each
+        // drag oldVec is zero, so both cross and angle are zero and nothing turns.
         Vector3 cross = Vector3.Cross(currVec, oldVec);
         // Vector2.Angle drops z, so only the screen-plane part of each offset counts.
         float angles = Vector2.Angle(currVec, oldVec);

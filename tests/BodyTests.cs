@@ -176,9 +176,13 @@ public class BodyTests
 		TestScene.Send("ChangeSence", "2-1");
 		Assert.Equal(2, Anim.GetInteger("scence"));
 		Assert.Equal("1", GameObject.Find("Backdrop").GetComponent<Renderer>().sharedMaterial.mainTexture.name);
+		// no animation part: only the backdrop changes
+		TestScene.Send("ChangeSence", "-2");
+		Assert.Equal(2, Anim.GetInteger("scence"));
+		Assert.Equal("2", GameObject.Find("Backdrop").GetComponent<Renderer>().sharedMaterial.mainTexture.name);
 		TestScene.Send("ChangeSence", "7");
 		Assert.Equal((int)AnimationScense.None, Anim.GetInteger("scence"));
-		Assert.Equal("1", GameObject.Find("Backdrop").GetComponent<Renderer>().sharedMaterial.mainTexture.name);
+		Assert.Equal("2", GameObject.Find("Backdrop").GetComponent<Renderer>().sharedMaterial.mainTexture.name);
 	}
 
 	static void AssertPng(byte[] png, int width, int height)

@@ -75,6 +75,11 @@ public class DecorationTests
 		Assert.True(Played("f2"));
 		Assert.Equal(new[] { "H1111111111/e_bbn_01", "H111111111112/e_bbn_01" }, WornOn());
 
+		// the two bag keys share one decoration, whose poses play once a bag
+		UnityPlayer.Logs.Clear();
+		DecorationsManager.instance.PlayHandBagPose();
+		Assert.Equal(2, UnityPlayer.Logs.Count(l => l == "Log: PlayPose===="));
+
 		TestScene.Send("ClearMatch", "");
 		Assert.Empty(Worn());
 	}

@@ -163,7 +163,24 @@ public class TextureTests : IDisposable
 		Assert.False(TestScene.Worn("a0_7"));
 		await tryOn.SetTex("a0_7_0", "");
 		Assert.True(TestScene.Worn("a0_7"));
+		// each slot keeps its own record, so a0_7 still comes off after an a0_5 texture
+		await tryOn.SetTex("a0_5_0", "");
+		await tryOn.SetTex("a0_7_0", "");
+		Assert.False(TestScene.Worn("a0_7"));
 		await tryOn.SetTex("H_3", "");
 		Assert.Equal("H_3", TestScene.MainTexture("body"));
+
+		// a full texture cache keeps the face texture in use
+		typeof(TryOnBase).GetField("texMaxNum", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(tryOn, 1);
+		string server = TestScene.NewFolder();
+		File.WriteAllText(Path.Combine(server, "a0_3_1.assetbundle"), "{\"assets\":[{\"type\":\"Texture2D\",\"name\":\"a0_3_1\",\"width\":2,\"height\":2}]}");
+		TestScene.Send("SetAndroidURL", new Uri(server + "/").AbsoluteUri + "{0}");
+		await tryOn.SetTex("a0_3_1", "");
+		Texture face = FaceSlot("a0_3");
+		TestScene.Send("SetAndroidURL", TestScene.ServerUrl);
+		await tryOn.LoadSingle("b2_us_1-1");
+		tryOn.ClearFaceRecord();
+		await tryOn.SetTex("a0_3_1", "");
+		Assert.Same(face, FaceSlot("a0_3"));
 	}
 }

@@ -268,11 +268,12 @@ public class ToolTests
 		UnityPlayer.SetMouse(camera.WorldToScreenPoint(Vector3.up), 0);
 		TestScene.Frames(1);
 		Near(Vector3.left, wheel.transform.up);
+		// a new drag starts from where it is pressed, without a jump
 		UnityPlayer.SetMouse(camera.WorldToScreenPoint(Vector3.down));
 		TestScene.Frames(1);
 		UnityPlayer.SetMouse(camera.WorldToScreenPoint(Vector3.right), 0);
 		TestScene.Frames(1);
-		Near(Vector3.up, wheel.transform.up);
+		Near(Vector3.left, wheel.transform.up);
 	}
 
 	[Fact]
