@@ -95,7 +95,7 @@ public class AssetBundleController : MonoBehaviour
     public void LoadCategory(string modelName)
     {
         modelNameArray = modelName.Split('_');
-        _prefixStr = modelNameArray[0].ToString();
+        _prefixStr = modelNameArray[0];
         if (modelName.Contains("UserFiles") || modelNameArray.Length == 2)
         {
             isLoad = false;
@@ -567,7 +567,7 @@ public class AssetBundleController : MonoBehaviour
             Debug.LogError("old param!!! modelName:" + modelName);
             return;
         }
-        _prefixStr = modelNameArray[0].ToString();
+        _prefixStr = modelNameArray[0];
         _nudeModelName = modelName.Substring(0, modelName.LastIndexOf('_'));
         if (modelName.Contains("c5"))
         {
@@ -1136,7 +1136,7 @@ public class AssetBundleController : MonoBehaviour
             UnityEngine.Object.Destroy(temp.gameObject);
         }
         obj = UnityEngine.Object.Instantiate(o) as GameObject;
-        obj.name = obj.name.ToString().Replace("(Clone)", string.Empty);
+        obj.name = obj.name.Replace("(Clone)", string.Empty);
         obj.transform.parent = root;
         obj.transform.localPosition = Vector3.zero;
         obj.transform.localEulerAngles = Vector3.zero;
@@ -1615,12 +1615,12 @@ public class AssetBundleController : MonoBehaviour
         {
             obj = isLoad ? null : obj;
 
-            AvatarSys.instance.ChangeMeshDouble(obj, s[0].ToString(), s[1].ToString(), string.Empty, string.Empty, _nudeModelName);
+            AvatarSys.instance.ChangeMeshDouble(obj, s[0], s[1], string.Empty, string.Empty, _nudeModelName);
         }
         else
         {
             obj = isLoad ? null : obj;
-            AvatarSys.instance.ChangeMesh(obj, s[0].ToString(), s[1].ToString(), string.Empty, string.Empty, _nudeModelName);
+            AvatarSys.instance.ChangeMesh(obj, s[0], s[1], string.Empty, string.Empty, _nudeModelName);
         }
     }
 

@@ -65,7 +65,7 @@ public class ObjectPool : MonoBehaviour
         }
         // Objects come back inactive; the caller activates them after assigning mesh and
         // materials.
-        go.gameObject.SetActive(false);
+        go.SetActive(false);
         return go;
     }
 
@@ -118,7 +118,7 @@ public class ObjectPool : MonoBehaviour
             MeshRenderer meshRender = go.AddComponent<MeshRenderer>();
             MeshFilter meshFilter = go.AddComponent<MeshFilter>();
         }
-        go.gameObject.SetActive(false);
+        go.SetActive(false);
         return go;
     }
     public GameObject MeshSpawn(string name, Transform parent)
@@ -141,7 +141,7 @@ public class ObjectPool : MonoBehaviour
             MeshFilter meshFilter = go.AddComponent<MeshFilter>();
             
         }
-        go.gameObject.SetActive(false);
+        go.SetActive(false);
         return go;
     }
     public void MeshDspawn(GameObject go)

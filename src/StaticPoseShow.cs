@@ -51,7 +51,7 @@ public class StaticPoseShow : MonoBehaviour {
 					string n = trans_Shoe.GetComponent<SkinnedMeshRenderer> ().sharedMesh.name;
 					// Mesh names are split on '_' and field 2 is the integer heel angle; angles
 					// under 10 are treated as flat.
-					int angle = int.Parse (n.Split ('_') [2].ToString ());
+					int angle = int.Parse (n.Split ('_') [2]);
 					if (angle < 10) {
 						animator.SetInteger ("shoeAngle", 0);
 					} else {

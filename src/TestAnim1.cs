@@ -32,11 +32,11 @@ public class TestAnim1 : MonoBehaviour
         {
             // The worn model under the key "d5" must exist as a child of this object with a
             // SkinnedMeshRenderer, or this throws.
-            Transform t = this.transform.Find(d).transform;
+            Transform t = this.transform.Find(d);
             string tempSharedMesh = t.GetComponent<SkinnedMeshRenderer>().sharedMesh.name;
             // Heel angle is the third underscore-separated field of the mesh name; fewer than
             // three fields or a non-numeric field throws.
-            angle = int.Parse(tempSharedMesh.Split('_')[2].ToString());
+            angle = int.Parse(tempSharedMesh.Split('_')[2]);
             AssetBundleController.assetController.AdjustShoesHight(d, false);
         }
         ContainerAnim.SetBool("Lift", true);
