@@ -467,8 +467,7 @@ private int pointIndex =0;
             // With no existing object, the last shown model whose name starts with this part is
             // detached and queued in delayDestoryDic, then its show entry is replaced.
             if (partobj == null) {
-                string tmpMainName;
-                tmpMainName = GetSameLayerModelName(part);
+                string tmpMainName = GetSameLayerModelName(part);
                 if (!string.IsNullOrEmpty(tmpMainName)) {
                     Transform rootObj = target.Find(tmpMainName);
                     if (rootObj == null) {

@@ -167,7 +167,6 @@ public class ExternalFunction : MonoBehaviour
 				Move5.Instance.windowSize = new Vector2(float.Parse(split[0]), float.Parse(split[1]));
 				Move5.Instance.touchScope = int.Parse(split[2]);
 				
-				float x = Move5.Instance.windowSize.x;
 				Debug.LogError("SetWindow=[" + size + "] Screen=[" + Screen.width + "," + Screen.height + "] touchScope=" + Move5.Instance.touchScope);
 			}
 			catch (Exception ex) 

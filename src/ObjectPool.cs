@@ -34,8 +34,8 @@ public class ObjectPool : MonoBehaviour
             GameObject go = new GameObject();
             go.name = i.ToString();
             go.transform.parent = this.transform;
-            MeshRenderer meshRender =  go.AddComponent<MeshRenderer>();
-            MeshFilter meshFilter = go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshFilter>();
             go.SetActive(false);
             meshPoolList.Add(go);
         }
@@ -115,8 +115,8 @@ public class ObjectPool : MonoBehaviour
             // An object created here has no parent until the caller sets one.
             go = new GameObject();
             go.name = name;
-            MeshRenderer meshRender = go.AddComponent<MeshRenderer>();
-            MeshFilter meshFilter = go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshFilter>();
         }
         go.SetActive(false);
         return go;
@@ -137,8 +137,8 @@ public class ObjectPool : MonoBehaviour
             go = new GameObject();
             go.name = name;
             go.transform.parent = parent;
-            MeshRenderer meshRender = go.AddComponent<MeshRenderer>();
-            MeshFilter meshFilter = go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshFilter>();
             
         }
         go.SetActive(false);

@@ -208,7 +208,7 @@ public class TryOnBase : DecorationsBase
         }
         else
         {
-            obj = await this.LoadModel(modelName) as GameObject; ;
+            obj = await this.LoadModel(modelName) as GameObject;
         }
         if (obj != null)
         {
@@ -358,7 +358,7 @@ public class TryOnBase : DecorationsBase
         }
         else
         {
-            obj = await this.LoadModel(modelName) as GameObject; ;
+            obj = await this.LoadModel(modelName) as GameObject;
         }
         if (obj != null)
         {
@@ -549,9 +549,8 @@ public class TryOnBase : DecorationsBase
     /// </summary>
     private async Task<Texture2D> GetFaceTex(string path)
     {
-        string url = path;
         Texture2D texture = null;
-        using (var wwwFile = new WWW(url))
+        using (var wwwFile = new WWW(path))
         {
             await wwwFile;
             texture = wwwFile.texture;
