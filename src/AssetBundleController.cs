@@ -784,9 +784,9 @@ public class AssetBundleController : MonoBehaviour
         string path = Application.persistentDataPath + Path.DirectorySeparatorChar + "version.bin";
         try
         {
-            SerializerUtil srilzer = new SerializerUtil();
-            srilzer.DeserializeLocal(path);
-            return srilzer;
+            SerializerUtil serializer = new SerializerUtil();
+            serializer.DeserializeLocal(path);
+            return serializer;
         }
         catch (Exception e)
         {
@@ -1548,9 +1548,9 @@ public class AssetBundleController : MonoBehaviour
     {
         if (isLoadTex)
         {
-            string prefirx = GetTexSwitchKey(textureName);
-            TexCategoryShow(tex, prefirx);
-            UpdateTexSwitch(prefirx, textureName);
+            string prefix = GetTexSwitchKey(textureName);
+            TexCategoryShow(tex, prefix);
+            UpdateTexSwitch(prefix, textureName);
             if (!isLoadTexArray)
             {
                 ExternalFunction.ExternalCall("sucess3d", 1);

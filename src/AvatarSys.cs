@@ -87,7 +87,7 @@ public class AvatarSys : MonoBehaviour {
 
     private Vector3[] points;
 
-    private SkinnedMeshRenderer huamanMesh;
+    private SkinnedMeshRenderer humanMesh;
 
     private int currPointIndex = -1;
 

@@ -176,9 +176,9 @@ public class ExternalFunction : MonoBehaviour
 		}
 		
 	}
-	public byte[] Screenshot(int startX,int startY,int widht,int height)
+	public byte[] Screenshot(int startX,int startY,int width,int height)
 	{
-		return Screenshot(new Rect (startX, startY, widht, height));
+		return Screenshot(new Rect (startX, startY, width, height));
 	}
 	/// <summary>
 	/// ReadPixels reads the active render target. Called mid-frame, outside end of frame, the
@@ -200,19 +200,19 @@ public class ExternalFunction : MonoBehaviour
 		}
 		return bytes;
 	}
-	private void TestScreenshot(int startX,int startY,int wight,int height)
+	private void TestScreenshot(int startX,int startY,int width,int height)
 	{
-		StartScreenshot(startX,startY,wight,height);
+		StartScreenshot(startX,startY,width,height);
 	}
 	private byte[] screenshotBuff =null;
 	/// <summary>
 	/// GetScreenshot returns null until the coroutine finishes after end of frame. Callers must
 	/// poll until it becomes non-null, and each call to StartScreenshot resets it first.
 	/// </summary>
-	public void StartScreenshot(int startX,int startY,int wight,int height)
+	public void StartScreenshot(int startX,int startY,int width,int height)
 	{
 		screenshotBuff =null;
-		StartCoroutine (WaitScreenshot(new Rect (startX, startY, wight, height)));
+		StartCoroutine (WaitScreenshot(new Rect (startX, startY, width, height)));
 	}
 	public byte[] GetScreenshot()
 	{

@@ -159,7 +159,7 @@ public class KnotManager : KnotManagerBase
 
 	//end
 
-	public void SetAcvite(bool active)
+	public void SetActive(bool active)
 	{
 		for (int i = 0; i < this.knots.Count; ++i)
 		{

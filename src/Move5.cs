@@ -114,7 +114,7 @@ public class Move5 : MonoBehaviour
 
     void LateUpdate() {
         // Scripted moves run in LateUpdate, after any input changes in Update.
-        OnCameraTransfrom();
+        OnCameraTransform();
     }
 
     
@@ -259,7 +259,7 @@ public class Move5 : MonoBehaviour
     /// <summary>
     /// Relative move. moveX and moveY are fractions of the visible area. A time below 0.01, or mode
     /// 0, applies the move at once. Otherwise the values are stored and played back by
-    /// OnCameraTransfrom.
+    /// OnCameraTransform.
     /// </summary>
     void CameraTransform(float moveX, float moveY, float fieldView, float rotationAngle, float time = 0.5f, int mode = 0){
         // movePos is the visible height at distance VD.
@@ -297,7 +297,7 @@ public class Move5 : MonoBehaviour
         }
     }
 
-    void OnCameraTransfrom(){
+    void OnCameraTransform(){
         if (!isRotation)
             return;
         switch (mode) {

@@ -12,7 +12,7 @@ public class TestAnim1 : MonoBehaviour
     private float _cameraZ;
 
     private Transform humanBody, ContainerAll;
-    private Animator ContainerAnim, CaneraAnim;
+    private Animator ContainerAnim, CameraAnimator;
     public int angle;
 
     int count = 0;
@@ -59,8 +59,8 @@ public class TestAnim1 : MonoBehaviour
                 // button and pose at 100 percent.
                 if (ContainerAnim.GetCurrentAnimatorStateInfo(0).normalizedTime > 0.8f)
                 {
-                    CaneraAnim = ContainerAll.Find("GameObject/Tjingtou_721_407").GetComponent<Animator>();
-                    CaneraAnim.enabled = true;
+                    CameraAnimator = ContainerAll.Find("GameObject/Tjingtou_721_407").GetComponent<Animator>();
+                    CameraAnimator.enabled = true;
                     // Stays true for every frame after the lift finishes, so the button, pose and
                     // message repeat each frame.
                     if (ContainerAnim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)

@@ -324,7 +324,7 @@ public class TestMeshRender : MonoBehaviour
     /// <summary>
     /// 转化为世界坐标系
     /// </summary>
-    Vector3[] GetNoramls(Vector3[] tmp)
+    Vector3[] GetNormals(Vector3[] tmp)
     {
         var finalNormals = normals;
         for (int i = 0; i < normals.Length; i++)

@@ -425,7 +425,7 @@ public class TryOnBase : DecorationsBase
 
     public virtual async Task SetTex(string texName, string path)
     {
-        Texture2D textrue = null;
+        Texture2D texture = null;
         // Uploaded face images are recorded by their path rather than their name. Each slot keeps
         // one entry, keyed by prefix, e.g. "a0_5_3" gives "a0_5"; images with a path and UserFiles
         // textures share the a0_0 entry.
@@ -444,31 +444,31 @@ public class TryOnBase : DecorationsBase
             {
                 if (!string.IsNullOrEmpty(path))
                 {
-                    textrue = Resources.Load("Textures/a0_0_0") as Texture2D;
-                    this.ReplaceTexture(this.a0_0.gameObject, textrue);
+                    texture = Resources.Load("Textures/a0_0_0") as Texture2D;
+                    this.ReplaceTexture(this.a0_0.gameObject, texture);
                 }
                 else
                 {
                     string name = texName.Substring(0, texName.LastIndexOf('_'));
-                    textrue = Resources.Load("Textures/" + name + "_0") as Texture2D;
+                    texture = Resources.Load("Textures/" + name + "_0") as Texture2D;
                     if (texName.StartsWith(A0_1))
                     {
-                        this.ReplaceTexture(this.a0_1.gameObject, textrue);
+                        this.ReplaceTexture(this.a0_1.gameObject, texture);
                     }
                     else if (texName.StartsWith(A0_5))
                     {
-                        this.ReplaceTexture(this.a0_5.gameObject, textrue);
+                        this.ReplaceTexture(this.a0_5.gameObject, texture);
                     }
                     else if (texName.StartsWith(A0_7))
                     {
-                        this.ReplaceTexture(this.a0_7.gameObject, textrue);
+                        this.ReplaceTexture(this.a0_7.gameObject, texture);
                         // Taking off the a0_7 texture hides the eyes again. Applying one shows
                         // them, as done below.
                         this.manager.HideEye();
                     }
                     else
                     {
-                        this.ReplaceFaceTexture(this.a0_0.gameObject, textrue, texName);
+                        this.ReplaceFaceTexture(this.a0_0.gameObject, texture, texName);
                     }
                 }
                 this.recordTexs.Remove(r);
@@ -478,54 +478,54 @@ public class TryOnBase : DecorationsBase
         // "H_3" is applied straight to the body. It is not recorded and gets no version update.
         if ("H_3".Equals(texName))
         {
-            textrue = Resources.Load("Textures/H_3") as Texture2D;
-            this.ReplaceTexture(this.body.gameObject, textrue);
+            texture = Resources.Load("Textures/H_3") as Texture2D;
+            this.ReplaceTexture(this.body.gameObject, texture);
             return;
         }
         // Skin and default face textures come from Resources, not from the cache.
         if (this.pifuList.Contains(texName))
         {
-            textrue = Resources.Load("Textures/" + texName) as Texture2D;
+            texture = Resources.Load("Textures/" + texName) as Texture2D;
         }
         else
         {
             if (!string.IsNullOrEmpty(path))
             {
-                textrue = await this.GetFaceTex(path);
+                texture = await this.GetFaceTex(path);
             }
             else
             {
-                textrue = await this.GetTex(texName);
+                texture = await this.GetTex(texName);
             }
         }
         if (texName.StartsWith(BODY))
         {
-            this.ReplaceTexture(this.body.gameObject, textrue);
+            this.ReplaceTexture(this.body.gameObject, texture);
         }
         else if (texName.StartsWith(HAND))
         {
-            this.ReplaceTexture(this.hand.gameObject, textrue);
+            this.ReplaceTexture(this.hand.gameObject, texture);
         }
         else if (texName.StartsWith(HEAD))
         {
-            this.ReplaceTexture(this.head.gameObject, textrue);
+            this.ReplaceTexture(this.head.gameObject, texture);
         }
         else if (texName.StartsWith(A0_1))
         {
-            this.ReplaceTexture(this.a0_1.gameObject, textrue);
+            this.ReplaceTexture(this.a0_1.gameObject, texture);
         }
         else if (texName.StartsWith(A0_5))
         {
-            this.ReplaceTexture(this.a0_5.gameObject, textrue);
+            this.ReplaceTexture(this.a0_5.gameObject, texture);
         }
         else if (texName.StartsWith(A0_7))
         {
-            this.ReplaceTexture(this.a0_7.gameObject, textrue);
+            this.ReplaceTexture(this.a0_7.gameObject, texture);
             this.manager.ShowEye();
         }
         else
         {
-            this.ReplaceFaceTexture(this.a0_0.gameObject, textrue, texName);
+            this.ReplaceFaceTexture(this.a0_0.gameObject, texture, texName);
         }
         // Frees textures that the swap just replaced.
         await UnityEngine.Resources.UnloadUnusedAssets();
@@ -595,14 +595,14 @@ public class TryOnBase : DecorationsBase
             {
                 string before_shader_name = skin.sharedMaterials[i].shader.name;
                 //记录一下尾发的renderQueue 丢失之后需要重新设置
-                int rederQueue = skin.sharedMaterials[i].renderQueue;
+                int renderQueue = skin.sharedMaterials[i].renderQueue;
                 // Setting the shader again by name brings back the dye shader that is lost here.
                 // Changing the shader resets renderQueue, so the saved value is put back unless it
                 // is 2000.
                 skin.sharedMaterials[i].shader = Shader.Find(before_shader_name);
-                if (rederQueue != 2000)
+                if (renderQueue != 2000)
                 {
-                    skin.sharedMaterials[i].renderQueue = rederQueue;
+                    skin.sharedMaterials[i].renderQueue = renderQueue;
                 }
             }
         }
