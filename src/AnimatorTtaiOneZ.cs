@@ -27,14 +27,14 @@ public class AnimatorTtaiOneZ : MonoBehaviour
         // offset. A name with fewer fields throws.
         if (transform.Find("Shoe") != null)
         {
-            Transform shoeName = this.transform.Find("Shoe");
-            string n = shoeName.GetComponent<SkinnedMeshRenderer>().material.name;
+            Transform shoe = this.transform.Find("Shoe");
+            string n = shoe.GetComponent<SkinnedMeshRenderer>().material.name;
             angle = float.Parse(n.Split('_')[2]);
             float a = Mathf.Sin(angle * Mathf.Deg2Rad);
-            float i = a * 10 + float.Parse(n.Split('_')[3].Replace("(Instance)", string.Empty).Trim());
-            // The height is converted from the parsed units at 0.01, e.g. i = 5 lifts the model
-            // 0.05.
-            this.transform.localPosition = new Vector3(-2.7f, i * 0.01f, 0);
+            float height = a * 10 + float.Parse(n.Split('_')[3].Replace("(Instance)", string.Empty).Trim());
+            // The height is converted from the parsed units at 0.01, e.g. a height of 5 lifts the
+            // model 0.05.
+            this.transform.localPosition = new Vector3(-2.7f, height * 0.01f, 0);
         }
         else
         {

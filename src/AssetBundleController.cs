@@ -241,8 +241,8 @@ public class AssetBundleController : MonoBehaviour
     //Old param
     public void LoadOtherTextureForModel(string modelName, string textureName)
     {
-        bool showList = AvatarSys.instance.HasSameModel(modelName);
-        if (!showList)
+        bool isShown = AvatarSys.instance.HasSameModel(modelName);
+        if (!isShown)
         {
             Debug.LogError("ShowList dont contains modelName:" + modelName);
             return;
@@ -464,8 +464,8 @@ public class AssetBundleController : MonoBehaviour
         }
         string curName = _texSwitch[_nudeModelName];
         string novelName = curName.Substring(0, curName.LastIndexOf("_"));
-        bool showList = AvatarSys.instance.HasSameModel(_nudeModelName);
-        if (showList)
+        bool isShown = AvatarSys.instance.HasSameModel(_nudeModelName);
+        if (isShown)
         {
             rootModel = rootObj.Find(_nudeModelName);
             if (rootModel == null)
@@ -594,8 +594,8 @@ public class AssetBundleController : MonoBehaviour
         }
         string curName = _texSwitch[_nudeModelName];
         string novelName = curName.Substring(0, curName.LastIndexOf("_"));
-        bool showList = AvatarSys.instance.HasSameModel(_nudeModelName);
-        if (showList)
+        bool isShown = AvatarSys.instance.HasSameModel(_nudeModelName);
+        if (isShown)
         {
             rootModel = rootObj.Find(_nudeModelName);
             if (rootModel == null)
@@ -1141,8 +1141,8 @@ public class AssetBundleController : MonoBehaviour
         obj.transform.localPosition = Vector3.zero;
         obj.transform.localEulerAngles = Vector3.zero;
         obj.transform.localScale = Vector3.one;
-        Renderer[] temp1 = obj.transform.GetComponentsInChildren<Renderer>();
-        foreach (Renderer renderer in temp1)
+        Renderer[] renderers = obj.transform.GetComponentsInChildren<Renderer>();
+        foreach (Renderer renderer in renderers)
         {
             string originalName = renderer.name.ToLower();
             for (int i = 0; i < renderer.materials.Length; i++)
@@ -1151,16 +1151,16 @@ public class AssetBundleController : MonoBehaviour
                 renderer.materials[i].shader = Shader.Find(shaderName);
             }
             obj.SetActive(false);
-            string[] qq = originalName.Split('_');
+            string[] nameParts = originalName.Split('_');
             if (priorNameDic.ContainsKey(assetName))
             {
-                priorNameDic[assetName] = qq;
+                priorNameDic[assetName] = nameParts;
             }
             else
             {
-                priorNameDic.Add(assetName, qq);
+                priorNameDic.Add(assetName, nameParts);
             }
-            OptionAvatarSys(obj, qq, true);
+            OptionAvatarSys(obj, nameParts, true);
             AvatarSys.instance.UpdateLocalVersion(assetName);
             LoadTexture(ImgTexName);
         }
@@ -1404,8 +1404,8 @@ public class AssetBundleController : MonoBehaviour
 
     public async Task<UnityEngine.Object> LoadModelForAndroid(string modelName)
     {
-        string textureUrl = String.Format(SERVER_PATH_ANDROID, modelName + ".assetbundle");
-        var data = await DownloadRawDataAsync(textureUrl);
+        string url = String.Format(SERVER_PATH_ANDROID, modelName + ".assetbundle");
+        var data = await DownloadRawDataAsync(url);
         var ab = await AssetBundle.LoadFromMemoryAsync(data);
         var obj = await ab.LoadAssetAsync(modelName);
         CreateAssetFile(Application.persistentDataPath, modelName, data, data.Length);

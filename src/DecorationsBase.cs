@@ -144,11 +144,11 @@ public class DecorationsBase
     {
         // Matches by name prefix, so only the most recently added item whose texture name starts
         // with it is removed.
-        var r3 = record.FindLast(r => r.mTexName.StartsWith(prefix));
-        if (r3 != null)
+        var samePrefix = record.FindLast(r => r.mTexName.StartsWith(prefix));
+        if (samePrefix != null)
         {
-            record.Remove(r3);
-            ObjectPool.my.MeshDspawn(r3.mModel.gameObject);
+            record.Remove(samePrefix);
+            ObjectPool.my.MeshDspawn(samePrefix.mModel.gameObject);
             return true;
         }
         return false;
@@ -199,12 +199,12 @@ public class DecorationsBase
             // A worn item of the same category keeps its slot for the newcomer, overriding the
             // sequence choice. The free slot found above is -1 when every slot is taken; without
             // such an item the decoration is not worn.
-            var r3 = record.FindLast(r => r.mTexName.StartsWith(prefix));
-            if (r3 != null)
+            var samePrefix = record.FindLast(r => r.mTexName.StartsWith(prefix));
+            if (samePrefix != null)
             {
-                index = r3.positionIndex;
-                record.Remove(r3);
-                ObjectPool.my.MeshDspawn(r3.mModel.gameObject);
+                index = samePrefix.positionIndex;
+                record.Remove(samePrefix);
+                ObjectPool.my.MeshDspawn(samePrefix.mModel.gameObject);
             }
             else if (index == -1)
             {
@@ -406,8 +406,8 @@ public class DecorationsBase
         for (int i = 0; i < resourceData.sequence.Count; i++)
         {
             int index = resourceData.sequence[i];
-            RecordData mask = record.Find(r => r.positionIndex == index);
-            if (mask == null) return index;
+            RecordData occupant = record.Find(r => r.positionIndex == index);
+            if (occupant == null) return index;
         }
         return -1;
     }

@@ -458,21 +458,21 @@ public class ExternalFunction : MonoBehaviour
 	/// <param name="param">Parameter.</param>
 	public void A_Camera(string param)
 	{
-		string[] json = param.Split (',');
+		string[] parts = param.Split (',');
 		try 
 		{
-			int type = int.Parse(json[0].Trim());
-			float moveX = float.Parse(json[1].Trim());
-			float moveY = float.Parse(json[2].Trim());
-			float fieldView = float.Parse(json[3].Trim());
-			float rotationAngle = float.Parse(json[4].Trim());
-			float rotationAngle2 = float.Parse(json[5].Trim());
-			float rotationAngle3 = float.Parse(json[6].Trim());
-			float cameraMoveZ = float.Parse(json[7].Trim());
+			int type = int.Parse(parts[0].Trim());
+			float moveX = float.Parse(parts[1].Trim());
+			float moveY = float.Parse(parts[2].Trim());
+			float fieldView = float.Parse(parts[3].Trim());
+			float rotationAngle = float.Parse(parts[4].Trim());
+			float rotationAngle2 = float.Parse(parts[5].Trim());
+			float rotationAngle3 = float.Parse(parts[6].Trim());
+			float cameraMoveZ = float.Parse(parts[7].Trim());
 
 			float time = 0.5f;
-			if (json.Length > 8) {
-				time = float.Parse (json [8].Trim ());
+			if (parts.Length > 8) {
+				time = float.Parse (parts [8].Trim ());
 			}
 			Move5.Instance.TransformFunc( type, moveX, moveY, fieldView, rotationAngle, rotationAngle2
 				, rotationAngle3, cameraMoveZ,time );

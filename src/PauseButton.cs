@@ -4,7 +4,7 @@ public class PauseButton : MonoBehaviour
 {
     private Button button;
     private Image image;
-    private bool bol = true;//用于检测是否需要暂停
+    private bool isPlaying = true;//用于检测是否需要暂停
 
     /// <summary>
     /// Each press re-finds the button and swaps between the "forward" and "pause" sprites.
@@ -15,18 +15,18 @@ public class PauseButton : MonoBehaviour
         image = button.gameObject.GetComponent<Image>();
         Sprite sp = new Sprite();
         // True means currently playing, so this press pauses.
-        if (bol)
+        if (isPlaying)
         {
             sp = Resources.Load<Sprite>("Texture/forward");
             image.sprite = sp;
-            bol = false;
+            isPlaying = false;
             AnimationController.ac.Pause();
         }
         else
         {
             sp = Resources.Load<Sprite>("Texture/pause");
             image.sprite = sp;
-            bol = true;
+            isPlaying = true;
             AnimationController.ac.Play();
         }
             

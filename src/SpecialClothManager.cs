@@ -34,14 +34,11 @@ public class SpecialClothManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Despite its parameter name, texName is passed on as the trousers name.
-	/// </summary>
-	public void RefreshPostion (string texName, string key = "c8")
+	public void RefreshPostion (string pantName, string key = "c8")
 	{
 		if (specialClothDic.ContainsKey (key))
 		{
-			specialClothDic[key].RefreshPosition (texName);
+			specialClothDic[key].RefreshPosition (pantName);
 		}
 	}
 

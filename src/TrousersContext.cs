@@ -20,10 +20,10 @@ public class TrousersContext{
 	}
 	
 	/// <summary>
-	/// When bol is false, the trousers reset whatever the angles.
+	/// When bend is false, the trousers reset whatever the angles.
 	/// </summary>
-	public void TrousesChange(bool bol, float leftAngle, float rightAngle){
-		if (bol == true)
+	public void TrousesChange(bool bend, float leftAngle, float rightAngle){
+		if (bend == true)
 		{
 			// An angle of exactly 25 matches no branch, so nothing is called.
 			if (leftAngle > 25f)
