@@ -20,12 +20,12 @@ public class Move5 : MonoBehaviour
     public float VD;                    //相机位置
     public float VX;
     public float VY;
-    public float VD0 = 4.5f;            //上一次相机位置
+    public float VD0 = VD0_DEFAULT;     //上一次相机位置
     /// <summary>
     /// 2.41 matches the visible height at the default pose: 2 · 4.5 · tan(15°) ≈ 2.41.
     /// </summary>
     public float VD2 = 2.41f;
-    public float VY0 = 0.85f;
+    public float VY0 = VY0_DEFAULT;
     public const float VY0_DEFAULT = 0.85f;
     public const float VX0_DEFAULT = 0;
     public const float VD0_DEFAULT = 4.5f;
@@ -33,7 +33,7 @@ public class Move5 : MonoBehaviour
     public float VX0;
     public bool bol = true; 
     public bool isover = true;             //可见范围
-    public float fieldView = 30f;
+    public float fieldView = FIELDOFVIEW_DEFAULT;
     public GameObject Human;
     public Vector2 p1;
     public Vector2 p2;
@@ -419,7 +419,7 @@ public class Move5 : MonoBehaviour
                 GetComponent<Camera>().fieldOfView = fieldView = FIELDOFVIEW_DEFAULT;
 
                 VD0 = VD0_DEFAULT;
-                VX0 = 0;
+                VX0 = VX0_DEFAULT;
                 VY0 = VY0_DEFAULT;
                 VX = VX0;
                 VY = VY0;
@@ -543,7 +543,7 @@ public class Move5 : MonoBehaviour
                     GetComponent<Camera>().fieldOfView = fieldView = FIELDOFVIEW_DEFAULT;
 
                     VD0 = VD0_DEFAULT;
-                    VX0 = 0;
+                    VX0 = VX0_DEFAULT;
                     VY0 = VY0_DEFAULT;
                     VX = VX0;
                     VY = VY0;
